@@ -1,0 +1,57 @@
+using UnityEngine;
+
+public class Loading : MonoBehaviour {
+
+	private bool IsInit;
+	void Awake()
+	{
+		if (!IsInit) {
+			DontDestroyOnLoad (this);
+			instance = this;
+			// Starts inactive until Show is called. GameObject.Find skips inactive objects, so
+			// Show and Hide depend on the instance cached here.
+			gameObject.SetActive(false);
+		}
+	}
+
+	void ShowLoading()
+	{
+		gameObject.SetActive(true);
+	}
+
+	void HideLoading()
+	{
+		gameObject.SetActive(false);
+	}
+
+	private static Loading instance = null;
+	
+	public static void Show()
+	{
+		if (getInstance()!= null)
+		{
+			getInstance().ShowLoading();
+		}
+	}
+	
+	public static void Hide()
+	{
+		if (getInstance()!= null)
+		{
+			getInstance().HideLoading();
+		}
+	}
+	
+	public static Loading getInstance() {
+		if (instance == null)
+		{
+			// Fallback lookup by object name.
+			GameObject obj = GameObject.Find("Loading");
+			if (obj) {
+				instance = obj.GetComponent (typeof (Loading)) as Loading;
+			}
+		}
+		return instance;
+	}
+
+}
