@@ -33,6 +33,7 @@ public class GameManager : MonoBehaviour {
 		OutOfMoves,
 		MissionFailed,
 		LevelCleared,
+		GameOver,
 	}
 
 
@@ -1051,7 +1052,7 @@ public class GameManager : MonoBehaviour {
 						level.SetBlockLocation(puzzle,i,j);
 					}
 					if(itemCode >= 390 && itemCode < 400 ){
-						GameObject block = (GameObject)Instantiate(ResourceManager.current.LoadPuzzle(level.PuzzleType3), new Vector3(i,j,1), Quaternion.identity);
+						GameObject block = (GameObject)Instantiate(ResourceManager.current.LoadPuzzle(level.PuzzleType4), new Vector3(i,j,1), Quaternion.identity);
 						Puzzle puzzle = block.GetComponent<Puzzle>();
 						puzzle.SetLocation(i,j);
 						puzzle.SetIndex(itemCode - 390);

@@ -95,7 +95,7 @@ public class HeaderScore : MonoBehaviour {
 	}
 
 	// Добавить очки
-	public void AddScore(int addition,Vector3 location, bool hidden){
+	public void AddScore(int addition,Vector3 location, bool hidden = false){
 
 		if( ! hidden){
 	        // Adds 10 per combo and keeps the result between 10 and 100. For example, 30 with

@@ -428,7 +428,7 @@ public class Jewel : MonoBehaviour
     /// power-up 3) in its place, passes the power-up on, and removes itself. Otherwise the values
     /// are 0 none, 1 silver line, 2 gold area, 3 orb. Orbs and destroyed jewels ignore the call.
     /// </summary>
-    public void SetPowerUp(int _powerup, bool _horizontal)
+    public void SetPowerUp(int _powerup, bool _horizontal = false)
     {
         if (IsBomb)
         {
@@ -626,7 +626,7 @@ public class Jewel : MonoBehaviour
     /// cell without a ghost loses its lock and the jewel survives. ComboHitCounter counts hits
     /// since the last swipe and shows praise messages at exactly 30, 60, 100, 120, 150 and 200.
     /// </summary>
-    public void OnHit(Jewel target, float delay)
+    public void OnHit(Jewel target, float delay = 0f)
     {
         if (IsFruit)
         {

@@ -1372,7 +1372,7 @@ public class Level {
 	/// A plain run of exactly 4 gives powerUp 1. Anything else gives 0. If the board has no runs,
 	/// the result has length 0.
 	/// </summary>
-	public Match FindBestMatch(string startId, string targetId) {
+	public Match FindBestMatch(string startId = "", string targetId = "") {
 
 		MatchList matches = FindAllMatches();
 		

@@ -8,6 +8,9 @@ using UnityEngine.UI;
 /// </summary>
 public class LevelItem : MonoBehaviour
 {
+	// Map codes; a Secret cell (a web) is locked, yet a spider may walk onto it.
+	public enum Item { Secret = 15 }
+
 	public GameObject[] StarSprites;
 	public GameObject LockedSprited;
 	public int number = 1;
