@@ -14,7 +14,7 @@ public class SocialManager : MonoBehaviour
 	public static SocialManager _current;
 	
     // unity server API url
-    private string APIURL = "https://www.game-host.example/jewelmash/server/api.php";
+    public string APIURL = "https://www.game-host.example/jewelmash/server/api.php";
     private string InviteLink = "https://www.game-host.example/jewelmash/opengraph/invites.php";
 	private string LogoLink = "https://www.game-host.example/jewelmash/images/logo.jpg";
 	

@@ -1,0 +1,16 @@
+// The start program: boots the game on the stand-in engine, then plays the commands read from standard input.
+using System;
+
+namespace GameStart
+{
+	public static class Program
+	{
+		public static void Main(string[] args)
+		{
+			Game.Boot(args);
+			string line;
+			while (!Game.Quit && (line = Console.ReadLine()) != null)
+				Console.Write(Game.Execute(line));
+		}
+	}
+}
