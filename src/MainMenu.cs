@@ -64,6 +64,12 @@ public class MainMenu : MonoBehaviour
 
 	void Update()
 	{
+		// Auto-login, logout and the profile name arrive later; the layout follows them.
+		bool loggedIn = SocialManager.current.IsLoggedIn();
+		if(ConnectButton.activeSelf == loggedIn || PlayerName.text != (loggedIn ? SocialManager.current.MyName : string.Empty)) {
+			Arrange(false);
+		}
+
 		// The update prompt takes the input (and Escape) while it is open.
 		if(!IsFocused || updatePrompt) {
 			return;

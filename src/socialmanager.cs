@@ -117,6 +117,7 @@ public class SocialManager : MonoBehaviour
 				{
 					if(FB.IsLoggedIn)
 					{
+						OnLoggedIn();
 		            	callback(true);
 					}
 					else
@@ -136,6 +137,7 @@ public class SocialManager : MonoBehaviour
 				{
 					if(FB.IsLoggedIn)
 					{
+						OnLoggedIn();
 		            	callback(true);
 					}
 					else

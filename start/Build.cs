@@ -60,6 +60,7 @@ namespace GameStart
 		public static GameObject Ui(string name, GameObject parent, bool active = true)
 		{
 			GameObject g = new GameObject(name, typeof(RectTransform));
+			g.AddComponent<CanvasRenderer>();
 			made.Add(g);
 			if (parent != null) g.transform.SetParent(parent.transform, false);
 			if (!active) g.SetActive(false);

@@ -24,20 +24,10 @@ namespace GameStart
 			});
 		}
 
-		static void MakeCamera()
-		{
-			GameObject g = B.Go("Main Camera");
-			g.transform.position = new Vector3(0, 0, -10);
-			g.tag = "MainCamera";
-			Camera cam = g.AddComponent<Camera>();
-			cam.orthographic = true;
-			cam.orthographicSize = 8;
-		}
-
 		static void BuildMenu()
 		{
 			if (Elreno.Adrotator.MyAdRotator.current == null) AdObjects.Build();
-			MakeCamera();
+			Scenes.Camera("Main Camera", 8);
 			B.Spr("MenuBackground").transform.localScale = new Vector3(10, 17, 1);
 			B.Spr("Logo", null, 0, 5.5f);
 
@@ -103,7 +93,7 @@ namespace GameStart
 		// The picker: the background (LevelSelection) slides for parallax, the board drops in with the tiles.
 		static void BuildLevelSelection()
 		{
-			MakeCamera();
+			Scenes.Camera("Main Camera", 8);
 			GameObject sel = B.Spr("LevelSelection");
 			sel.AddComponent<AudioSource>().clip = B.Clip("Click");
 			sel.AddComponent<AudioSource>().clip = B.Clip("BoardDrop");

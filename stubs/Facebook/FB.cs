@@ -197,13 +197,13 @@ namespace Facebook.Unity
 		}
 
 		// The user id a token was issued for (what a server learns from Graph's debug_token); null if none.
-		public static string UserIdOfToken(string token)
+		internal static string UserIdOfToken(string token)
 		{
 			int bar = token == null ? -1 : token.IndexOf('|');
 			return bar > 0 ? token.Substring(0, bar) : null;
 		}
 
-		public static Dictionary<string, object> LoadUser()
+		internal static Dictionary<string, object> LoadUser()
 		{
 			return (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(UserFile));
 		}

@@ -83,9 +83,18 @@ namespace GameServerStandIn
 				lock (players)
 				{
 					string path = ctx.Request.Url.AbsolutePath;
-					if (path == "/api") reply = Api(form, ref status);
-					else if (path == "/adconfig") reply = AdConfig(ref status);
-					else { status = 404; reply = "not found"; }
+					try
+					{
+						if (path == "/api") reply = Api(form, ref status);
+						else if (path == "/adconfig") reply = AdConfig(ref status);
+						else { status = 404; reply = "not found"; }
+					}
+					catch (Exception e) // e.g. a mistyped gifts.json: report it and keep serving
+					{
+						Console.WriteLine("[GameServer] " + e.Message);
+						status = 500;
+						reply = "error-" + e.Message;
+					}
 				}
 				byte[] bytes = Encoding.UTF8.GetBytes(reply);
 				ctx.Response.StatusCode = status;
@@ -136,9 +145,7 @@ namespace GameServerStandIn
 			if (action == "logout") return "ok";
 
 			string fbId = Facebook.Unity.FB.UserIdOfToken(token);
-			string key = fbId ?? "device-" + f["jmid"];
-			Player me;
-			if (!players.TryGetValue(key, out me)) players[key] = me = new Player();
+			Player device = Record("device-" + f["jmid"]), me = fbId == null ? device : Record(fbId);
 			if (action == "saveprogress") Save(me, f);
 
 			List<string> reply = new List<string>();
@@ -156,14 +163,22 @@ namespace GameServerStandIn
 				string id = (string)gift["id"], code = (string)gift["code"];
 				object to;
 				string who = gift.TryGetValue("to", out to) ? (string)to : string.Empty;
-				if ((who == string.Empty || who == fbId || who == f["jmid"]) && !me.GiftsGiven.Contains(id))
+				if ((who == string.Empty || who == fbId || who == f["jmid"]) && !me.GiftsGiven.Contains(id) && !device.GiftsGiven.Contains(id))
 				{
 					me.GiftsGiven.Add(id);
+					if (device != me) device.GiftsGiven.Add(id);
 					reply.Add("giftbox-" + code + "-" + MD5(Secret + now + f["salt"] + code));
 				}
 			}
 			File.WriteAllText(Path.Combine(folder, "players.json"), JsonSerializer.Serialize(players, JsonOptions));
 			return string.Join("!", reply);
+		}
+
+		static Player Record(string key)
+		{
+			Player p;
+			if (!players.TryGetValue(key, out p)) players[key] = p = new Player();
+			return p;
 		}
 
 		// Keeps, per level, more stars or at equal stars the higher score, as ScoreManager.RestoreProgress does.

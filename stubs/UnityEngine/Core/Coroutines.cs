@@ -41,7 +41,7 @@ namespace UnityEngine
 	{
 		internal static double t, fixedT, unscaledT, levelT;
 		internal static bool inFixed;
-		static float dt, udt;
+		static float dt = 0.02f, udt = 0.02f;
 		public static int frameCount { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -66,7 +66,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			t = fixedT = unscaledT = levelT = 0;
-			dt = udt = 0;
+			dt = udt = 0.02f;
 			frameCount = 0;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;

@@ -24,7 +24,7 @@ namespace UnityEngine
 
 		// ---- host API ----
 		public static void RegisterScene(string name, Action build) { scenes.Add(new KeyValuePair<string, Action>(name, build)); }
-		public static void LoadFirstScene(string name) { LoadNow(SceneIndex(name)); }
+		public static void LoadFirstScene(string name) { LoadNow(SceneIndex(name), false); }
 		public static void RegisterResource(string path, Func<Object> make) { resources[path] = make; }
 		public static IDisposable BuildingAssets() { assetDepth++; return new AssetScope(); }
 		sealed class AssetScope : IDisposable { public void Dispose() { assetDepth--; } }
@@ -106,7 +106,7 @@ namespace UnityEngine
 			pendingOps.Add(op);
 			return op;
 		}
-		static void LoadNow(int index)
+		static void LoadNow(int index, bool notify = true)
 		{
 			if (index < 0 || index >= scenes.Count) return;
 			foreach (var go in objects.ToArray())
@@ -121,7 +121,7 @@ namespace UnityEngine
 			foreach (var go in objects.ToArray())
 				if (!go.destroyed && go.activeInHierarchy)
 					foreach (var c in go.components.ToArray()) Refresh(c);
-			ForEachBehaviour(b => Send(b, "OnLevelWasLoaded", index));
+			if (notify) ForEachBehaviour(b => Send(b, "OnLevelWasLoaded", index));
 			foreach (var op in pendingOps) op.isDone = true;
 			pendingOps.Clear();
 		}
