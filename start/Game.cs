@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using GameServerStandIn;
 using UnityEngine;
@@ -12,18 +13,21 @@ namespace GameStart
 	{
 		public const float Step = 1f / 30f;
 		public static bool Quit;
-		static string serverApi, serverConfig;
+		static string serverApi, serverConfig, serverData;
 
-		// Settings: --seed N, --save DIR, --api URL, --config URL, --low-memory (or GAME_SEED, GAME_SAVE_DIR, GAME_API_URL,
-		// GAME_CONFIG_URL, GAME_LOW_MEMORY=1). Without --api the game server stand-in is started.
+		// Settings: --seed N, --save DIR, --api URL, --config URL, --low-memory, --server-data DIR (or GAME_SEED, GAME_SAVE_DIR,
+		// GAME_API_URL, GAME_CONFIG_URL, GAME_LOW_MEMORY=1, GAME_SERVER_DIR). Without --api the game server stand-in is started
+		// with its data in the server-data folder (default ./server-data). Each Boot is a new start of the app.
 		public static void Boot(string[] args)
 		{
 			EngineHost.Reset();
+			ResetStatics();
 			Quit = false;
 			string seed = Environment.GetEnvironmentVariable("GAME_SEED") ?? "1";
 			string api = Environment.GetEnvironmentVariable("GAME_API_URL");
 			string config = Environment.GetEnvironmentVariable("GAME_CONFIG_URL");
 			bool low = Environment.GetEnvironmentVariable("GAME_LOW_MEMORY") == "1";
+			string data = Environment.GetEnvironmentVariable("GAME_SERVER_DIR") ?? "server-data";
 			for (int i = 0; i < args.Length; i++)
 			{
 				switch (args[i])
@@ -33,14 +37,16 @@ namespace GameStart
 					case "--api": api = args[++i]; break;
 					case "--config": config = args[++i]; break;
 					case "--low-memory": low = true; break;
+					case "--server-data": data = args[++i]; break;
 				}
 			}
 			EngineHost.SystemMemorySize = low ? 512 : 2048;
 			if (api == null)
 			{
-				if (serverApi == null)
+				if (serverData != data)
 				{
-					GameServer.Start(System.IO.Path.Combine(EngineHost.SaveFolder, "server"));
+					if (serverData != null) GameServer.Stop();
+					GameServer.Start(serverData = data);
 					serverApi = GameServer.ApiUrl;
 					serverConfig = GameServer.ConfigUrl;
 				}
@@ -57,6 +63,28 @@ namespace GameStart
 			ShopWindows.Register();
 			EngineHost.LoadFirstScene("MenuLevel");
 			EngineHost.Run(0.5f, Step);
+		}
+
+		// A new start of the app in this process: the game's and the Facebook SDK's static fields get back the values they had
+		// at the first start (collections as copies, so the first values stay as they were).
+		static System.Collections.Generic.List<Tuple<FieldInfo, object>> firstStatics;
+		static void ResetStatics()
+		{
+			if (firstStatics == null)
+				firstStatics = typeof(GameManager).Assembly.GetTypes()
+					.Concat(typeof(Facebook.Unity.FB).Assembly.GetTypes().Where(t => t.Namespace == "Facebook.Unity"))
+					.Where(t => !t.ContainsGenericParameters)
+					.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					.Where(f => !f.IsLiteral && !f.IsInitOnly)
+					.Select(f => Tuple.Create(f, Copy(f.GetValue(null)))).ToList();
+			foreach (var s in firstStatics) s.Item1.SetValue(null, Copy(s.Item2));
+		}
+
+		static object Copy(object v)
+		{
+			if (v is Array a) return a.Clone();
+			if (v is System.Collections.ICollection && v.GetType().IsGenericType) return Activator.CreateInstance(v.GetType(), v);
+			return v;
 		}
 
 		// Runs one command line and returns what it printed.

@@ -73,8 +73,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (deviceId != null) return deviceId;
-				string path = Path.Combine(EngineHost.SaveFolder, "device_id");
+				string path = Path.Combine(EngineHost.SaveFolder, "device_id"), deviceId = null;
 				if (File.Exists(path)) deviceId = File.ReadAllText(path).Trim();
 				if (string.IsNullOrEmpty(deviceId))
 				{

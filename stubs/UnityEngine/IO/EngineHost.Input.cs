@@ -1,4 +1,4 @@
-// Stand-in for the Unity player's device side: the io half of the host API (see HOST_API.md).
+// Stand-in for the Unity player's device side: the io half of the host API (settings, input feeding, output).
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input, Touch, TouchPhase and KeyCode: fed by the host through EngineHost (HOST_API.md).
+// Stand-in for Unity's Input, Touch, TouchPhase and KeyCode: fed by the host through EngineHost.
 using System.Collections.Generic;
 
 namespace UnityEngine
