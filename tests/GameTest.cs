@@ -47,6 +47,27 @@ namespace GameTests
 			return sb.ToString();
 		}
 
+		// Gives the player one star on every level below n and starts the app again, so n is the newest level.
+		protected void ReachLevel(int n)
+		{
+			Boot();
+			for (int i = 1; i < n; i++) PlayerPrefs.SetString("level" + i + "-stars", JMUtil.EncryptInt(1));
+			Boot();
+		}
+
+		// From the menu: opens the map, taps level n's marker and "Play" on its Objectives window. The board is up when it
+		// returns. Returns what was printed.
+		protected string PlayLevel(int n)
+		{
+			string o = Do("tap Play", "wait 2");
+			if (GameObject.Find("SkipButton") != null) o += Do("tap SkipButton", "wait 3");
+			Vector3 p = Scenes.LevelPosition(n);
+			o += Do(FormattableString.Invariant($"tap {p.x} {p.y}"), "wait 5", "tap Play", "wait 8");
+			Assert.Equal("GameLevel", Scene);
+			Assert.Equal(n, LevelFactory.CurrentLevel);
+			return o;
+		}
+
 		protected static string Scene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
 
 		public virtual void Dispose()

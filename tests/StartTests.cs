@@ -23,5 +23,14 @@ namespace GameTests
 			Do("swipe 5 2 4 2", "wait 5", "swipe 0 1 1 1", "wait 5", "key escape", "wait 1", "tap Back", "wait 4");
 			Assert.Equal("LevelMap", Scene);
 		}
+	
+		// A level further on is opened from its marker on the map.
+		[Fact]
+		public void NewestLevelOpensFromItsMarker()
+		{
+			ReachLevel(5);
+			PlayLevel(5);
+			Assert.Equal(5, GameManager.current.getLevel().LevelNumber);
+		}
 	}
 }
