@@ -239,10 +239,10 @@ public class JMUtil
 		return raw;
 	}
 
-	static public string GetPictureURL(string facebookID, int? width = null, int? height = null)
+	static public string GetPictureURL(string graphURL, string facebookID, int? width = null, int? height = null)
 	{
 		// A null width or height leaves its parameter empty, as in "width=&height=".
-		string url = "https://graph.facebook.com/v2.2/" + facebookID + "/picture?width=" + width + "&height=" + height + "&redirect=true";
+		string url = graphURL + facebookID + "/picture?width=" + width + "&height=" + height + "&redirect=true";
 		
 		return url;
 	}

@@ -126,7 +126,8 @@ public class LevelEndWindow : MonoBehaviour
 
     private void Update()
     {
-        if (!allowClick)
+        // CountScore waits on an open RateUs/FacebookReward prompt; the window acts only after it.
+        if (!allowClick || RateUs.IsRateActive)
             return;
 
         // Input is ignored while the board is lifting or has not landed yet.
@@ -333,7 +334,7 @@ public class LevelEndWindow : MonoBehaviour
             dialogueShown = true;
             yield return new WaitForSeconds(0.5f);
             Object.Instantiate(Resources.Load("FacebookReward") as GameObject);
-            // This loop waits on RateUs.IsRateActive, not on the reward window itself.
+            // The FacebookReward prompt is a RateUs too, so this waits for it.
             while (RateUs.IsRateActive) { yield return null; }
             yield return new WaitForSeconds(1f);
         }

@@ -17,6 +17,8 @@ public class SocialManager : MonoBehaviour
     public string APIURL = "https://www.game-host.example/jewelmash/server/api.php";
     private string InviteLink = "https://www.game-host.example/jewelmash/opengraph/invites.php";
 	private string LogoLink = "https://www.game-host.example/jewelmash/images/logo.jpg";
+	// Profile pictures are read from <GraphURL><id>/picture
+	public string GraphURL = "https://graph.facebook.com/v2.2/";
 	
 	private bool AutoInitFacebook = true;
 	private bool IsFacebookInit = false;
@@ -533,7 +535,7 @@ public class SocialManager : MonoBehaviour
 	private IEnumerator LoadProfilePicture(string id)
 	{
 		// Load Profile Picture
-		WWW wwwPic = new WWW(JMUtil.GetPictureURL(id, pictureWidth, pictureWidth));
+		WWW wwwPic = new WWW(JMUtil.GetPictureURL(GraphURL, id, pictureWidth, pictureWidth));
 		yield return wwwPic;
 		
 		if (wwwPic.error == null)

@@ -55,6 +55,7 @@ namespace GameStart
 			}
 			StartSettings.ApiUrl = api;
 			StartSettings.ConfigUrl = config ?? "";
+			StartSettings.GraphUrl = api == serverApi ? GameServer.GraphUrl : "";
 			UnityEngine.Random.InitState(int.Parse(seed));
 
 			MenuScene.Register();

@@ -86,7 +86,9 @@ namespace GameStart
 			B.Res("SocialManager", () =>
 			{
 				GameObject g = B.Go("SocialManager");
-				g.AddComponent<SocialManager>().APIURL = StartSettings.ApiUrl;
+				SocialManager s = g.AddComponent<SocialManager>();
+				s.APIURL = StartSettings.ApiUrl;
+				s.GraphURL = StartSettings.GraphUrl;
 				return g;
 			});
 			foreach (string p in new[] { "Music/GamePlay1", "Music/GamePlay2", "Sounds/CaptainIntro" })
@@ -102,6 +104,7 @@ namespace GameStart
 				B.KidsIn(board, o, "LevelNumberDigits:3", "TargetScoreDigits:6", "-TargetScore", "-ClearAllBlocks", "-FBConnectObject",
 					"-BringDownItems", "BringDownDigit", "-BringDownS", "-SolveThePuzzle", "-BeatTheBoss", "-PutOutFlames");
 				o.FBInviteObject = B.Tap("FBInvite", board, -2, -3, 1.5f, 1, false);
+				B.Tap("FBInvite", o.FBConnectObject, -2, -3); // the connect button: logs in, then invites
 				B.Tap("Play", board, 1, -3);
 				B.Tap("Close", board, 3.5f, 3.5f, 1, 1);
 				return g;
@@ -118,7 +121,7 @@ namespace GameStart
 				B.Tap("Retry", w.MissionFailedObj, -1.5f, -3);
 				B.Tap("Menu", w.MissionFailedObj, 1.5f, -3);
 				w.FBShareButton = B.Tap("FBShare", w.ShareBoard, 0, 0);
-				w.FBShareIcon = B.Spr("FBShareIcon", w.ShareBoard, 0, 0.5f, false);
+				w.FBShareIcon = B.Spr("FBShareIcon", w.ShareBoard, 0, 0.5f); // nothing in the game turns it on: saved active
 				return g;
 			});
 			B.Res("LoadingBoard", () =>

@@ -17,10 +17,12 @@ namespace GameStart
 			T c = g.AddComponent<T>();
 			c.spriteRenderer = g.GetComponent<SpriteRenderer>();
 			c.HitLives = lives;
+			// Board blocks break from matches beside them; chains and webs only from their own jewel.
+			c.AllowNeighborHit = chains;
 			if (chains) { c.ChainPrefab = Get("@Chain"); c.ChainLockPrefab = Get("@ChainLock"); }
 			c.BreakEffect = B.Go(name + "Bits", g, 0, 0, false);
 			c.ExplosionBits = Enumerable.Range(0, 3).Select(i => B.Spr("Bit" + i, c.BreakEffect, i * 0.3f - 0.3f, 0)).ToArray();
-			foreach (GameObject bit in c.ExplosionBits) bit.AddComponent<Rigidbody2D>();
+			foreach (GameObject bit in c.ExplosionBits) { bit.AddComponent<Rigidbody2D>(); bit.AddComponent<PolygonCollider2D>(); }
 			c.BreakEffect.AddComponent<CareDestroyBits>();
 			return c;
 		}
@@ -36,12 +38,12 @@ namespace GameStart
 
 		static void Kinematic(params GameObject[] gs) { foreach (GameObject g in gs) g.AddComponent<Rigidbody2D>().isKinematic = true; }
 
-		static T Ghost<T>(string name) where T : BlackGhost
+		static T Ghost<T>(string name, int secondHits = 2) where T : BlackGhost
 		{
 			GameObject g = B.Spr(name);
 			g.AddComponent<Animator>();
 			T gh = g.AddComponent<T>();
-			B.Kids(gh, "*SytheEffects:2", "*SytheFires:3", "RightHand", "SytheHand", "Sythe", "FirstHits:2", "SecondHits:2", "*-GhostHitEffect");
+			B.Kids(gh, "*SytheEffects:2", "*SytheFires:3", "RightHand", "SytheHand", "Sythe", "FirstHits:2", "SecondHits:" + secondHits, "*-GhostHitEffect");
 			Kinematic(gh.Sythe);
 			Kinematic(gh.FirstHits);
 			Kinematic(gh.SecondHits);
@@ -83,7 +85,7 @@ namespace GameStart
 					return c.gameObject;
 				});
 			}
-			B.Res("@Web", () => Crate<Crate>("Web").gameObject);
+			B.Res("@Web", () => Crate<Crate>("Web", 1, false).gameObject);
 
 			foreach (string b in new[] { "SoftBoulder", "HardBoulder" })
 			{
@@ -127,7 +129,7 @@ namespace GameStart
 			B.Res("Blocks/BlackGhost", () => Ghost<BlackGhost>("BlackGhost").gameObject);
 			B.Res("Blocks/PurpleGhost", () =>
 			{
-				PurpleGhost p = Ghost<PurpleGhost>("PurpleGhost");
+				PurpleGhost p = Ghost<PurpleGhost>("PurpleGhost", 6);
 				B.Kids(p, "-Fireballs:4", "*SmokeEffect");
 				foreach (GameObject s in p.SecondHits) s.AddComponent<PolygonCollider2D>();
 				return p.gameObject;

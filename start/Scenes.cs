@@ -49,7 +49,7 @@ namespace GameStart
 			pool.ThunderboltPrefab = Prefabs.Get("@Thunderbolt");
 
 			GameObject gmObj = B.Go("GameManager");
-			gmObj.AddComponent<AudioSource>();
+			gmObj.AddComponent<AudioSource>().loop = true;
 			GameManager gm = gmObj.AddComponent<GameManager>();
 			gm.GameCamera = cam;
 			gm.TeleporterPrefabs = new[] { Prefabs.Get("@TeleporterIn"), Prefabs.Get("@TeleporterOut") };

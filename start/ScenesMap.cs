@@ -73,7 +73,8 @@ namespace GameStart
 			ui.DailySpinIconObj = B.UiButton("Spin", canvas, ui.OpenSpin);
 			ui.AddFriendsButton = B.UiButton("AddFriends", canvas, ui.OnAddFriendsClick);
 			ui.ViewAdButton = B.UiButton("VideoAd", canvas, ui.PlayVideoAd);
-			ui.ViewAdCoins = new[] { B.Ui("VideoAdCoins", ui.ViewAdButton) };
+			ui.ViewAdCoins = new GameObject[5]; // one flying coin per reward coin (mapcoins2-5)
+			for (int i = 0; i < 5; i++) ui.ViewAdCoins[i] = B.Ui("VideoAdCoins", ui.ViewAdButton, false);
 			ui.CoinsCounter = B.Ui("Coins", canvas);
 			ui.CoinsCounterText = B.UiText("CoinsText", ui.CoinsCounter).gameObject;
 			ui.SpinTimer = B.Ui("SpinTimer", canvas, false);
@@ -84,6 +85,7 @@ namespace GameStart
 			NativeAdLevelMap native = B.Go("NativeAd").AddComponent<NativeAdLevelMap>();
 			native.NewGameObject = B.UiButton("NewGame", canvas, native.NewGameDownload);
 			native.NewGameIcon = native.NewGameObject.GetComponent<UnityEngine.UI.Image>();
+			native.NewGameObject.SetActive(false); // shown by NativeAdLevelMap once an icon is loaded
 		}
 	}
 }

@@ -6,5 +6,7 @@ namespace GameStart
 		// The game server's API address (SocialManager.APIURL) and the ad config address (AdRotatorConfig.ConfigURL).
 		public static string ApiUrl = "";
 		public static string ConfigUrl = "";
+		// Where Facebook profile pictures are read (SocialManager.GraphURL): the game server stand-in, else nowhere.
+		public static string GraphUrl = "";
 	}
 }

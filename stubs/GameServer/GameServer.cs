@@ -4,6 +4,7 @@
 // form SocialManager.ParseUserData reads. Gifts are entered in gifts.json in the data folder, each given once per player:
 // [{"id": "welcome", "code": "500coins", "to": ""}]  ("to": a Facebook user id or device id; empty for every player).
 // adconfig.txt in the data folder, else GameServer/adconfig.txt beside the program, is served at ConfigUrl.
+// The Facebook stand-in's profile pictures (a blank image) are served at GraphUrl + "<id>/picture".
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -20,7 +21,9 @@ namespace GameServerStandIn
 {
 	public static class GameServer
 	{
-		public static string ApiUrl, ConfigUrl;
+		public static string ApiUrl, ConfigUrl, GraphUrl;
+		// The cross-promotion icon it serves (a 1x1 PNG): the config's ngi- token is pointed at it, as no other host is reachable.
+		static readonly byte[] Icon = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
 		// The shared secret SocialManager signs with.
 		public static string Secret = "YOUR_SERVER_SECRET";
 
@@ -57,6 +60,7 @@ namespace GameServerStandIn
 			listener.Start();
 			ApiUrl = baseUrl + "api";
 			ConfigUrl = baseUrl + "adconfig";
+			GraphUrl = baseUrl + "graph/";
 			HttpListener l = listener;
 			new Thread(() => Serve(l)) { IsBackground = true, Name = "GameServer" }.Start();
 			return baseUrl;
@@ -66,7 +70,7 @@ namespace GameServerStandIn
 		{
 			if (listener != null) listener.Close();
 			listener = null;
-			ApiUrl = ConfigUrl = null;
+			ApiUrl = ConfigUrl = GraphUrl = null;
 		}
 
 		static void Serve(HttpListener l)
@@ -87,6 +91,8 @@ namespace GameServerStandIn
 					{
 						if (path == "/api") reply = Api(form, ref status);
 						else if (path == "/adconfig") reply = AdConfig(ref status);
+						else if (path == "/newgame-icon.png") reply = null;
+						else if (path.StartsWith("/graph/")) reply = null; // Facebook profile pictures (SocialManager.GraphURL)
 						else { status = 404; reply = "not found"; }
 					}
 					catch (Exception e) // e.g. a mistyped gifts.json: report it and keep serving
@@ -96,9 +102,9 @@ namespace GameServerStandIn
 						reply = "error-" + e.Message;
 					}
 				}
-				byte[] bytes = Encoding.UTF8.GetBytes(reply);
+				byte[] bytes = reply == null ? Icon : Encoding.UTF8.GetBytes(reply);
 				ctx.Response.StatusCode = status;
-				ctx.Response.ContentType = "text/plain; charset=utf-8";
+				ctx.Response.ContentType = reply == null ? "image/png" : "text/plain; charset=utf-8";
 				ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
 				ctx.Response.Close();
 			}
@@ -108,7 +114,9 @@ namespace GameServerStandIn
 		{
 			string own = Path.Combine(folder, "adconfig.txt");
 			string path = File.Exists(own) ? own : Path.Combine(AppContext.BaseDirectory, "GameServer", "adconfig.txt");
-			if (File.Exists(path)) return File.ReadAllText(path).Trim();
+			if (File.Exists(path))
+				return System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(path).Trim(), @"\bngi-\S*",
+					"ngi-" + Base64(ConfigUrl.Replace("/adconfig", "/newgame-icon.png")));
 			status = 404;
 			return "no ad config";
 		}
