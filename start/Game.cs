@@ -66,16 +66,19 @@ namespace GameStart
 			EngineHost.Run(0.5f, Step);
 		}
 
-		// A new start of the app in this process: the game's and the Facebook SDK's static fields get back the values they had
-		// at the first start (collections as copies, so the first values stay as they were).
+		// A new start of the app in this process: the game's static fields, and the in-app SDKs' own (non-public) ones, get back
+		// the values they had at the first start (collections as copies, so the first values stay as they were). The SDK
+		// stand-ins' public fields are switches a test sets, and stay.
+		static readonly string[] sdks = { "Facebook.Unity", "GoogleMobileAds.Api", "ChartboostSDK", "UnityEngine.Advertisements",
+			"com.amazon.mas.cpt.ads", "AudienceNetwork" };
 		static System.Collections.Generic.List<Tuple<FieldInfo, object>> firstStatics;
 		static void ResetStatics()
 		{
+			const BindingFlags all = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			if (firstStatics == null)
-				firstStatics = typeof(GameManager).Assembly.GetTypes()
-					.Concat(typeof(Facebook.Unity.FB).Assembly.GetTypes().Where(t => t.Namespace == "Facebook.Unity"))
-					.Where(t => !t.ContainsGenericParameters)
-					.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				firstStatics = typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).SelectMany(t => t.GetFields(all))
+					.Concat(typeof(Facebook.Unity.FB).Assembly.GetTypes().Where(t => sdks.Contains(t.Namespace))
+						.SelectMany(t => t.GetFields(all & ~BindingFlags.Public)))
 					.Where(f => !f.IsLiteral && !f.IsInitOnly)
 					.Select(f => Tuple.Create(f, Copy(f.GetValue(null)))).ToList();
 			foreach (var s in firstStatics) s.Item1.SetValue(null, Copy(s.Item2));
