@@ -126,8 +126,7 @@ public class LevelEndWindow : MonoBehaviour
 
     private void Update()
     {
-        // CountScore waits on an open RateUs/FacebookReward prompt; the window acts only after it.
-        if (!allowClick || RateUs.IsRateActive)
+        if (!allowClick)
             return;
 
         // Input is ignored while the board is lifting or has not landed yet.

@@ -20,7 +20,7 @@ namespace GameTests
 		static bool NextShown { get { return Object.FindObjectsOfType<Collider2D>().Any(c => c.name == "Next" && c.gameObject.activeInHierarchy); } }
 
 		// RateUs and Leaderboards: a win on newest level 10 submits the total score and opens the rating prompt; the
-		// level-end window waits for it, and Escape closes only the prompt.
+		// level-end window waits for it, and "Later" closes the prompt without rating.
 		[Fact]
 		public void WinningLevel10OpensTheRatingPromptAndTheWindowWaits()
 		{
@@ -32,7 +32,7 @@ namespace GameTests
 			Assert.Equal(300, ScoreManager.instance().GetTotalScore());
 			Assert.Equal(new KeyValuePair<string, long>("totalscore", 300), GameService.ReportedScores.Last());
 			Assert.False(NextShown);
-			Do("key escape", "wait 3");
+			Do("tap Later", "wait 3");
 			Assert.False(RateUs.IsRateActive);
 			Assert.Equal("GameLevel", Scene);
 			Do("wait 3");
