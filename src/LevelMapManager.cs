@@ -286,7 +286,7 @@ public class LevelMapManager : MonoBehaviour {
 				BatChests[1].SetActive(false);
 			}
 			
-			if(UnlockELevelffect==177 || ScoreManager.instance().GetLastUnlockedLevel()==178)
+			if(UnlockELevelffect==177)
 			{
 				if(MapPirates[0]) weHaveToCreateManAvatars = false;
 			}
@@ -305,17 +305,17 @@ public class LevelMapManager : MonoBehaviour {
 				MapPirates[0].SetActive(false);
 			}
 			
-			if(UnlockELevelffect==273 || ScoreManager.instance().GetLastUnlockedLevel()==274)
+			if(UnlockELevelffect==273)
 			{
 				if(MapPirates[1]) weHaveToCreateManAvatars = false;
 			}
 			
-			if(UnlockELevelffect==299 || ScoreManager.instance().GetLastUnlockedLevel()==300)
+			if(UnlockELevelffect==299)
 			{
 				if(MapPirates[2]) weHaveToCreateManAvatars = false;
 			}
 			
-			if(UnlockELevelffect==300 || ScoreManager.instance().GetLastUnlockedLevel()==301)
+			if(UnlockELevelffect==300)
 			{
 				if(MapPirates[2]){
 					weHaveToCreateManAvatars = false;

@@ -51,7 +51,7 @@ namespace GameStart
 				GameObject crusty = B.Spr("Crusty", props, 2, 33);
 				crusty.AddComponent<AudioSource>();
 				B.KidsIn(crusty, crusty.AddComponent<CrustyMap>(), "-Chest", "-Bubble", "Mouth");
-				lmm.MapPirates = new[] { crusty, B.Spr("Roger", props, -2, 74), B.Spr("LittlePete", props, 2, 95), B.Spr("Explorer", props, -2, 155) };
+				lmm.MapPirates = new[] { crusty, B.Spr("Roger", props, -2, 74), B.Spr("LittlePete", props, 2, 95), B.Spr("MrWeb", props, -2, 155) };
 				B.Spr("Bottle", props, -6, 10).AddComponent<Bottle>();
 				B.Spr("Sparkle", props, 1, 5).AddComponent<Sparkle>();
 				AudioSource waterfall = B.Go("Waterfall", props, -5, 40).AddComponent<AudioSource>();
@@ -62,7 +62,7 @@ namespace GameStart
 			{
 				B.KidsIn(props, lmm, "GhostChests:2", "SpiderChests:2", "BatChests:2", "-GateGems:3", "GateDoor", "*-GemAppeareffect",
 					"Lever:4", "LavaGate", "LavaWaterfall");
-				lmm.MapPirates = new[] { B.Spr("MrWeb", props, 2, 60), B.Spr("Skeleton", props, -2, 120), B.Spr("Simon", props, 2, 200) };
+				lmm.MapPirates = new[] { B.Spr("Explorer", props, 2, 54), B.Spr("Skeleton", props, -2, 246), B.Spr("Simon", props, 2, 298) };
 				B.Kids(B.Spr("Tornado", props, 5, 100).AddComponent<Tornado>(), "*ParticleEffect");
 			}
 

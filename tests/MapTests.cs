@@ -202,6 +202,19 @@ namespace GameTests
 			}
 			Assert.DoesNotContain("Exception", o);
 		}
+
+		// Job 18: on a later visit to chapter 2 past a story's win (newest level 178, 274, 300, 301) the avatar is placed.
+		[Fact]
+		public void Chapter2AvatarIsPlacedPastItsStories()
+		{
+			foreach (int n in new[] { 178, 274, 300, 301 })
+			{
+				ReachLevel(n);
+				Do("tap Play", "wait 3");
+				Assert.Equal("Chapter 2", Scene);
+				Assert.NotNull(UnityEngine.Object.FindObjectOfType<MapAvatar>());
+			}
+		}
 	
 
 		static int Saved(string key) { return JMUtil.DecryptInt(PlayerPrefs.GetString(key), -1); }
