@@ -99,5 +99,45 @@ namespace GameTests
 			Assert.True(fires >= Board.SpreadCountLossCondition);
 			Assert.Equal(GameManager.GameModes.MissionFailed, GameManager.current.GameMode);
 		}
+
+		// Job 5: a puzzle group stays scrambled until its last tile is turned right, then all its tiles are revealed.
+		[Fact]
+		public void PuzzleRevealedWhenAllTilesTurned()
+		{
+			ReachLevel(40);
+			PlayLevel(40);
+			Puzzle tile = (Puzzle)Board.GetBlockAtLocation(3, 3);
+			Do("swipe 4 2 5 2", "wait 3");
+			Assert.Equal(180, Mathf.RoundToInt(tile.transform.eulerAngles.z));
+			// Fifteen turns are left: no short run of swipes reaches them, so each is hit as a match beside it hits it.
+			for (int c = 3; c <= 5; c++)
+				for (int r = 3; r <= 5; r++)
+					for (Puzzle p = (Puzzle)Board.GetBlockAtLocation(c, r); !p.IsResolved(); Do("wait 1"))
+					{
+						Assert.False(Board.IsPuzzleSolved());
+						Assert.False(tile.RevealEffect.activeSelf);
+						GameManager.current.OnHit(null, c, r, false);
+					}
+			for (int c = 3; c <= 5; c++)
+				for (int r = 3; r <= 5; r++)
+				{
+					Puzzle p = (Puzzle)Board.GetBlockAtLocation(c, r);
+					Assert.Equal("ChestSolved" + p.index, p.GetComponent<SpriteRenderer>().sprite.name);
+					Assert.True(p.RevealEffect.activeSelf);
+				}
+		}
+
+		// Job 5: a teleporter exit pulls the jewel landed at its entry (level 68: entry (1,6) feeds exit (6,4) across the board).
+		[Fact]
+		public void TeleporterExitPullsTheEntrysJewel()
+		{
+			ReachLevel(68);
+			PlayLevel(68);
+			Jewel entry = Board.GetJewel(1, 6);
+			Do("swipe 5 2 6 2", "wait 5");
+			Assert.Same(entry, Board.GetJewel(6, 2));
+			for (int r = 2; r <= 4; r++)
+				Assert.NotNull(Board.GetJewel(6, r));
+		}
 	}
 }
