@@ -1,7 +1,3 @@
-// The start (host) and the tests build the rotator objects, which are internal here as in Unity's single assembly.
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Start")]
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
-
 namespace Elreno.Adrotator {
     /// <summary>
     /// One ad network as the rotator sees it. Outcomes come back as string events to
