@@ -133,7 +133,7 @@ namespace GameStart
 					break;
 				case "wait": EngineHost.Run(F(a[1]), Step); break;
 				case "show": Show(); break;
-				case "quit": Quit = true; PlayerPrefs.Save(); break;
+				case "quit": Quit = true; EngineHost.Quit(); break;
 				default: Print("unknown command: " + a[0]); break;
 			}
 		}
@@ -180,7 +180,7 @@ namespace GameStart
 			EngineHost.Step(Step);
 		}
 
-		// What the camera sees: visible sprites and texts, uGUI texts and buttons, and the tappable objects.
+		// What the camera sees: visible sprites and texts, uGUI texts and buttons, the playing sounds, and the tappable objects.
 		static void Show()
 		{
 			Camera cam = Camera.main;
@@ -198,6 +198,9 @@ namespace GameStart
 				if (t.gameObject.activeInHierarchy) Print("ui-text " + t.name + " \"" + t.text + "\"");
 			foreach (UnityEngine.UI.Button bt in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>())
 				if (bt.gameObject.activeInHierarchy) Print("button " + bt.name);
+			foreach (AudioSource au in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+				if (au.isPlaying && au.gameObject.activeInHierarchy)
+					Print("audio " + au.name + " " + (au.clip != null ? au.clip.name : "-") + string.Format(CultureInfo.InvariantCulture, " volume {0:0.##}", au.volume));
 			Print("tappable: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Collider2D>()
 				.Where(col => col.enabled && col.gameObject.activeInHierarchy && seen(col.bounds)).Select(col => col.name + " " + P(col.bounds.center))));
 		}

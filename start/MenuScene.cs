@@ -43,7 +43,9 @@ namespace GameStart
 			B.Spr("Sparkle", null, -2, 5.8f).AddComponent<Sparkle>().StartDelay = 1;
 
 			GameObject root = B.Go("MainMenu");
-			root.AddComponent<AudioSource>().clip = B.Clip("MenuMusic");
+			AudioSource music = root.AddComponent<AudioSource>();
+			music.clip = B.Clip("MenuMusic");
+			music.loop = true;
 			MainMenu menu = root.AddComponent<MainMenu>();
 			B.Tap("Play", root, 0, -1, 3, 1.2f);
 			B.Tap("Levels", root, 0, -3, 3, 1.2f);

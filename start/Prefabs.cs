@@ -37,7 +37,8 @@ namespace GameStart
 				string name = e;
 				B.Res("@" + e, () =>
 				{
-					GameObject g = Effect(name);
+					// The time bonus stays on its jewel until the jewel clears it, so it has no ObjectDestroyer.
+					GameObject g = name == "TimeBonus" ? B.Fx(name, null, true) : Effect(name);
 					if (name == "GoldGlow") { g.AddComponent<CFX_AutoRotate>().rotation = new Vector3(0, 0, 90); g.AddComponent<CFX_ShurikenThreadFix>(); }
 					if (name == "StarSpawn") g.AddComponent<CFX_Demo_Translate>().speed = 0.5f;
 					if (name == "Dust") g.AddComponent<CFX_Demo_RandomDirectionTranslate>().speed = 0.5f;

@@ -277,7 +277,7 @@ namespace GameStart
 				g.SetActive(true);
 				g.AddComponent<AudioSource>();
 				DailySpin s = g.AddComponent<DailySpin>();
-				s.SpinBoardPivot = board;
+				s.SpinBoardPivot = B.Go("SpinBoardPivot", board, 0, -12); // the spin buttons' board: rises to y -8 in a spin, rests at -12
 				s.Wheel = B.Spr("Wheel", board);
 				s.Prizes = Enumerable.Range(0, 10).Select(i => B.Spr("Prize" + i, s.Wheel)).ToArray();
 				for (int i = 0; i < 10; i++) s.Prizes[i].transform.localRotation = Quaternion.Euler(0, 0, i * 36);
@@ -289,8 +289,8 @@ namespace GameStart
 				Kinematic(s.Flipper);
 				s.Flipper.AddComponent<SpinFlippter>();
 				B.KidsIn(board, s, "-PrizeBoard", "PrizeDigits:6", "-PrizeIcons:6", "*WinEffect:1");
-				s.SpinButtons = new[] { B.Tap("SpinButton", board, 0, -3, 2, 1, false), B.Tap("SpinButton", board, 0, -3, 2, 1, false),
-					B.Tap("SpinButton", board, 0, -3, 2, 1, false) };
+				s.SpinButtons = new[] { B.Tap("SpinButton", s.SpinBoardPivot, 0, 9, 2, 1, false), B.Tap("SpinButton", s.SpinBoardPivot, 0, 9, 2, 1, false),
+					B.Tap("SpinButton", s.SpinBoardPivot, 0, 9, 2, 1, false) };
 				s.CloseButton = B.Tap("CloseSpin", board, 3, 3.5f, 1, 1);
 				return g;
 			});

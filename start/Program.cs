@@ -11,6 +11,7 @@ namespace GameStart
 			string line;
 			while (!Game.Quit && (line = Console.ReadLine()) != null)
 				Console.Write(Game.Execute(line));
+			if (!Game.Quit) Console.Write(Game.Execute("quit"));
 		}
 	}
 }

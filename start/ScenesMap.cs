@@ -19,8 +19,8 @@ namespace GameStart
 			int first = chapter == 1 ? 1 : 151, last = chapter == 1 ? 150 : 350;
 
 			GameObject map = B.Spr(sceneName);
-			map.transform.position = new Vector3(0, 150, 1);
-			map.transform.localScale = new Vector3(30, 340, 1);
+			map.transform.position = new Vector3(0, 147.5f, 1); // from y -25, so the intro's camera (y -15.5) fits in the clamp
+			map.transform.localScale = new Vector3(30, 345, 1);
 			GameObject props = B.Go("Props");
 			map.AddComponent<LevelMapMove>().selectedCamera = cam;
 			LevelMapManager lmm = map.AddComponent<LevelMapManager>();
@@ -61,7 +61,8 @@ namespace GameStart
 			else
 			{
 				B.KidsIn(props, lmm, "GhostChests:2", "SpiderChests:2", "BatChests:2", "-GateGems:3", "GateDoor", "*-GemAppeareffect",
-					"Lever:4", "LavaGate", "LavaWaterfall");
+					"Lever:4", "LavaGate", "-LavaWaterfall");
+				for (int i = 1; i < 4; i++) lmm.Lever[i].SetActive(false); // the next frame is shown as the last is hidden
 				lmm.MapPirates = new[] { B.Spr("Explorer", props, 2, 54), B.Spr("Skeleton", props, -2, 246), B.Spr("Simon", props, 2, 298) };
 				B.Kids(B.Spr("Tornado", props, 5, 100).AddComponent<Tornado>(), "*ParticleEffect");
 			}
@@ -73,6 +74,7 @@ namespace GameStart
 			ui.DailySpinIconObj = B.UiButton("Spin", canvas, ui.OpenSpin);
 			ui.AddFriendsButton = B.UiButton("AddFriends", canvas, ui.OnAddFriendsClick);
 			ui.ViewAdButton = B.UiButton("VideoAd", canvas, ui.PlayVideoAd);
+			ui.ViewAdButton.SetActive(false); // shown by OnVideoAdsReady when the ad config allows map videos
 			ui.ViewAdCoins = new GameObject[5]; // one flying coin per reward coin (mapcoins2-5)
 			for (int i = 0; i < 5; i++) ui.ViewAdCoins[i] = B.Ui("VideoAdCoins", ui.ViewAdButton, false);
 			ui.CoinsCounter = B.Ui("Coins", canvas);

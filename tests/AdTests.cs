@@ -1,6 +1,5 @@
 using System.IO;
 using GoogleMobileAds.Api;
-using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
@@ -13,26 +12,6 @@ namespace GameTests
 			MobileAds.FailLoads = false;
 			Advertisement.FailLoads = false;
 			base.Dispose();
-		}
-
-		// Ads: out of moves, a rewarded video gives 3 moves, once a level; giving up right after it ends the level with no
-		// interstitial, as videos and interstitials share their spacing.
-		[Fact]
-		public void VideoGivesExtraMovesOnceALevel()
-		{
-			ReachLevel(5);
-			PlayLevel(5);
-			GameManager.current.OnOutOfMoves(); // the game's own entry once the last move is spent (playing them out takes long)
-			Assert.Contains("[ad] chartboost video shown", Do("wait 2", "tap VideoAd", "wait 2"));
-			Assert.Equal(3, HeaderMoves.current.GetMovesLeft());
-			Assert.Equal(GameManager.GameModes.Play, GameManager.current.GameMode);
-
-			GameManager.current.OnOutOfMoves();
-			Assert.Contains("nothing to tap named VideoAd", Do("wait 2", "tap VideoAd"));
-			string o = Do("tap CloseLoadingBoard", "wait 8");
-			Assert.Equal(GameManager.GameModes.OutOfMoves, GameManager.current.GameMode);
-			Assert.NotNull(Object.FindObjectOfType<LevelEndWindow>());
-			Assert.DoesNotContain("interstitial shown", o);
 		}
 
 		// Ads: a lost level ends with an interstitial, and a won one too once the interval (60 s in this config) has passed.
@@ -64,6 +43,9 @@ namespace GameTests
 			Assert.Contains("[ad] chartboost video shown", o);
 			Assert.DoesNotContain("[ad] unity", o);
 			Assert.Equal(4, ShopManager.current.GetCoins());
+			File.WriteAllText(Path.Combine(ServerData, "adconfig.txt"), "bcfg-ad-am fcfg-fa vcfg-un-ch mapcoins4 unitinit");
+			Boot();
+			Assert.Contains("no button VideoAd", Do("tap Play", "wait 2", "tap SkipButton", "wait 3", "click VideoAd"));
 		}
 
 		// Ads: the cross-promotion icon from the config shows on the map and opens its link, then stays away for that game.

@@ -50,8 +50,9 @@ namespace GameTests
 			Assert.Equal(3, ScoreManager.instance().GetLastUnlockedLevel());
 		}
 	
-		// Out of moves on level 2: "play on" opens the shop without 40 coins and gives 5 moves with them, the video gives 3
-		// once a level, giving up shows the failed window, whose "Retry" starts the level again.
+		// Out of moves on level 2: "play on" opens the shop without 40 coins and gives 5 moves with them, the video (shown
+		// by Chartboost) gives 3 once a level, giving up right after it shows the failed window with no interstitial, as
+		// videos and interstitials share their spacing; its "Retry" starts the level again.
 		[Fact]
 		public void OutOfMovesExtraMovesAndGiveUp()
 		{
@@ -76,7 +77,7 @@ namespace GameTests
 
 			HeaderMoves.current.SetMoves(1);
 			SwipeHint();
-			Do("tap VideoAd", "wait 3");
+			Assert.Contains("[ad] chartboost video shown", Do("tap VideoAd", "wait 3"));
 			Assert.Equal(3, HeaderMoves.current.GetMovesLeft());
 			Assert.Equal(GameManager.GameModes.Play, GameManager.current.GameMode);
 
@@ -84,7 +85,7 @@ namespace GameTests
 			SwipeHint();
 			board = Find<LoadingBoard>();
 			Assert.False(board.WatchVideoAd.activeSelf);
-			Do("tap CloseLoadingBoard", "wait 6");
+			Assert.DoesNotContain("interstitial shown", Do("tap CloseLoadingBoard", "wait 6"));
 			Assert.Equal(GameManager.GameModes.OutOfMoves, GameManager.current.GameMode);
 			LevelEndWindow end = Find<LevelEndWindow>();
 			Assert.True(end.MissionFailedObj.activeSelf && end.OutOfMovesMessage.activeSelf);
@@ -201,6 +202,26 @@ namespace GameTests
 			Assert.Null(Find<HintManager>());
 			Assert.Equal(2, JMUtil.DecryptInt(PlayerPrefs.GetString("booster0"), -1));
 			Assert.Equal("yes", PlayerPrefs.GetString("tutorial-shown-3"));
+		}
+
+		// From level 96 on, timed levels drop a time-bonus jewel every 10 landed jewels; hitting it, however long it has
+		// been on the board, adds 5 seconds.
+		[Fact]
+		public void TimeBonusJewelAddsFiveSeconds()
+		{
+			ReachLevel(101);
+			PlayLevel(101);
+			Jewel bonus = null;
+			for (int i = 0; i < 8 && bonus == null; i++)
+			{
+				SwipeHint();
+				Do("wait 2");
+				bonus = Array.Find(UnityEngine.Object.FindObjectsOfType<Jewel>(), j => j.TimeBonus != null && !j.IsDestroyed);
+			}
+			int left = HeaderTimer.current.GetSecondsLeft();
+			bonus.OnHit(bonus);
+			Do("wait 0.5");
+			Assert.InRange(HeaderTimer.current.GetSecondsLeft(), left + 4, left + 5);
 		}
 
 		// Level 31 is timed: the clock runs down in play, then the level is lost for time and "Menu" leads to the map.

@@ -126,6 +126,7 @@ namespace GameTests
 
 			WinLevel(300, 3);
 			Assert.Equal("Chapter 2", Scene);
+			Assert.False(Active("LavaWaterfall") || Active("Lever1"));
 			Do("wait 15");
 			Assert.False(Active("LavaGate"));
 			Assert.True(Active("LavaWaterfall") && Active("Lever3") && !Active("Lever0"));
@@ -178,6 +179,7 @@ namespace GameTests
 			WaitFor(() => Active("SkipButton"), 3);
 			WaitFor(() => !Active("SkipButton"), 20);
 			WaitFor(() => Active("Level 1") && Active("UICanvas"), 5);
+			Assert.InRange(Scenes.LevelPosition(1).y - CameraAt.y, -Camera.main.orthographicSize, Camera.main.orthographicSize);
 
 			string o = "";
 			foreach (int n in new[] { 17, 48, 78 })
@@ -237,6 +239,7 @@ namespace GameTests
 			int coins = ShopManager.current.GetCoins();
 			Assert.True(coinPrizes.Contains(coins) && Saved("lifetime-spinswins") == coins && Boosters == 0 || coins == 0 && Boosters == 1);
 			Assert.True(spin.SpinButtons[2].activeSelf && !spin.SpinButtons[0].activeSelf);
+			Assert.Matches("tappable:.*SpinButton", Do("show"));
 
 			ShopManager.current.AddCoins(60 - coins); // coins to buy with; the shop is another job
 			int boosters = Boosters;
@@ -249,10 +252,14 @@ namespace GameTests
 			Do("tap CloseSpin", "wait 3");
 			Assert.Null(Find("DailySpin(Clone)"));
 			Assert.True(Active("Spin"));
+			Do("quit");
+			Boot();
+			Assert.Equal(1, SessionManager.current.LifeTimePaidSpins);
 		}
 
 		// Job 22: a booster tapped with none in stock opens the Inventory; 3 are bought with coins and armed, a video pays
-		// 2 coins, and the Inventory opens the shop.
+		// 2 coins, a bundle the coins can't pay opens the shop, so does the Inventory's shop button; the balance survives a
+		// restart.
 		[Fact]
 		public void InventoryBuysBoostersWithCoins()
 		{
@@ -268,8 +275,13 @@ namespace GameTests
 
 			string o = Do("tap SilverBooster", "wait 2", "wait 2", "tap ViewAd", "wait 3");
 			Assert.True(72 == ShopManager.current.GetCoins(), o + Do("show"));
-			Do("tap OpenShop", "wait 2");
+			Do("tap BuyPlan3", "wait 2");
 			Assert.True(Shop.IsShopActive);
+			Assert.Equal(72, ShopManager.current.GetCoins());
+			Do("tap CloseShop", "wait 3", "tap OpenShop", "wait 2");
+			Assert.True(Shop.IsShopActive);
+			Boot();
+			Assert.Equal(72, ShopManager.current.GetCoins());
 		}
 	
 

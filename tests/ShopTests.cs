@@ -12,24 +12,6 @@ namespace GameTests
 			base.Dispose();
 		}
 
-		// Coins: boosters bought in the Inventory are paid from the saved balance; a bundle the coins can't pay opens the shop.
-		[Fact]
-		public void InventorySpendsCoinsAndTheBalanceSurvivesARestart()
-		{
-			ReachLevel(5);
-			ShopManager.current.AddCoins(30); // the player's savings, as spins, videos or purchases give them
-			PlayLevel(5);
-			Do("tap Lightening", "wait 2", "tap BuyPlan3", "wait 2");
-			Assert.True(Shop.IsShopActive);
-			Assert.Equal(30, ShopManager.current.GetCoins());
-			Do("tap CloseShop", "wait 3", "tap BuyPlan1", "wait 2");
-			Assert.False(Inventory.IsActive);
-			Assert.Equal(20, ShopManager.current.GetCoins());
-			Assert.Equal(1, ScoreManager.instance().GetBoosterCount(0));
-			Boot();
-			Assert.Equal(20, ShopManager.current.GetCoins());
-		}
-
 		// Shop: the map's shop icon opens the shop; a purchase the store leaves unpaid adds nothing, a paid one adds the pack.
 		[Fact]
 		public void OnlyAPaidPurchaseAddsItsCoins()

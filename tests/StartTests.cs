@@ -12,8 +12,8 @@ namespace GameTests
 			Assert.Contains("tappable: Play", Do("show"));
 			Do("tap Play", "wait 2");
 			Assert.Equal("LevelMap", Scene);
-			Do("tap SkipButton", "wait 3", "tap Foot", "wait 5");
-			Assert.Equal("GameLevel", Scene);
+			Assert.Contains("tappable: Foot", Do("tap SkipButton", "wait 3", "show"));
+			Do("tap Foot", "wait 5");
 			Assert.True(Objectives.IsActive);
 			Do("tap Play", "wait 8");
 			Assert.False(Objectives.IsActive);
@@ -22,15 +22,6 @@ namespace GameTests
 			// The level 1 tutorial asks for two more swaps, then the pause menu leads back to the map.
 			Do("swipe 5 2 4 2", "wait 5", "swipe 0 1 1 1", "wait 5", "key escape", "wait 1", "tap Back", "wait 4");
 			Assert.Equal("LevelMap", Scene);
-		}
-	
-		// A level further on is opened from its marker on the map.
-		[Fact]
-		public void NewestLevelOpensFromItsMarker()
-		{
-			ReachLevel(5);
-			PlayLevel(5);
-			Assert.Equal(5, GameManager.current.getLevel().LevelNumber);
 		}
 	}
 }

@@ -20,8 +20,6 @@ namespace ChartboostSDK
 	{
 		// Test switch: every cache request fails with NoAdFound.
 		public static bool FailLoads;
-		// Reward per completed video, as set on the network's dashboard.
-		public static int RewardedVideoReward = 1;
 
 		public static event Action<CBLocation> didCacheInterstitial;
 		public static event Action<CBLocation, CBImpressionError> didFailToLoadInterstitial;
@@ -70,7 +68,7 @@ namespace ChartboostSDK
 			videoCached = false;
 			viewVisible = true;
 			Debug.Log("[ad] chartboost video shown");
-			if (didCompleteRewardedVideo != null) didCompleteRewardedVideo(location, RewardedVideoReward);
+			if (didCompleteRewardedVideo != null) didCompleteRewardedVideo(location, 1);
 			viewVisible = false;
 		}
 	}

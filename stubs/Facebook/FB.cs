@@ -21,37 +21,22 @@ namespace Facebook.Unity
 	{
 		string Error { get; }
 		string RawResult { get; }
-		bool Cancelled { get; }
-		IDictionary<string, object> ResultDictionary { get; }
 	}
 	public interface IGraphResult : IResult { }
-	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
-	public interface IShareResult : IResult { string PostId { get; } }
-	public interface IAppRequestResult : IResult { string RequestID { get; } }
+	public interface ILoginResult : IResult { }
+	public interface IShareResult : IResult { }
+	public interface IAppRequestResult : IResult { }
 
 	class FBResult : IGraphResult, ILoginResult, IShareResult, IAppRequestResult
 	{
 		public string Error { get; private set; }
 		public string RawResult { get; private set; }
-		public bool Cancelled { get; private set; }
-		public IDictionary<string, object> ResultDictionary { get; private set; }
-		public AccessToken AccessToken { get { return AccessToken.CurrentAccessToken; } }
-		public string PostId { get { return Field("id"); } }
-		public string RequestID { get { return Field("request"); } }
 
 		public FBResult(Dictionary<string, object> reply)
 		{
-			ResultDictionary = reply;
 			RawResult = Json.Serialize(reply);
-			Cancelled = reply.ContainsKey("cancelled");
 			object err;
 			if (reply.TryGetValue("error", out err)) Error = (string)((Dictionary<string, object>)err)["message"];
-		}
-
-		string Field(string key)
-		{
-			object v;
-			return ResultDictionary.TryGetValue(key, out v) ? v as string : null;
 		}
 	}
 
@@ -228,8 +213,6 @@ namespace Facebook.Unity
 				return GraphError("(#803) Some of the aliases you requested do not exist: " + path[0], "OAuthException", 803);
 			if (method == HttpMethod.GET && path.Length == 1)
 				return Node(user, fields, true);
-			if (method == HttpMethod.GET && path.Length == 2 && path[1] == "friends")
-				return FriendsEdge(user, fields, int.MaxValue);
 			if (method == HttpMethod.POST && path.Length == 2)
 			{
 				if (!new List<string>(AccessToken.CurrentAccessToken.Permissions).Contains("publish_actions"))

@@ -8,27 +8,20 @@ namespace GoogleMobileAds.Api
 {
 	public static class MobileAds
 	{
-		// Test switch: every load fails with "No fill".
+		// Test switch: every load fails.
 		public static bool FailLoads;
 
 		internal static void Load(object sender, ref bool loaded, EventHandler<EventArgs> onLoaded, EventHandler<AdFailedToLoadEventArgs> onFailed)
 		{
 			loaded = !FailLoads;
 			if (loaded) { if (onLoaded != null) onLoaded(sender, EventArgs.Empty); }
-			else if (onFailed != null) onFailed(sender, new AdFailedToLoadEventArgs { Message = "No fill" });
+			else if (onFailed != null) onFailed(sender, new AdFailedToLoadEventArgs());
 		}
 	}
 
-	public class AdFailedToLoadEventArgs : EventArgs
-	{
-		public string Message { get; set; }
-	}
+	public class AdFailedToLoadEventArgs : EventArgs { }
 
-	public class Reward : EventArgs
-	{
-		public string Type { get; set; }
-		public double Amount { get; set; }
-	}
+	public class Reward : EventArgs { }
 
 	public enum AdPosition { Top, Bottom }
 
@@ -106,7 +99,7 @@ namespace GoogleMobileAds.Api
 			if (!loaded) return;
 			loaded = false;
 			Debug.Log("[ad] admob video shown");
-			if (OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "coins", Amount = 1 });
+			if (OnAdRewarded != null) OnAdRewarded(this, new Reward());
 		}
 	}
 }

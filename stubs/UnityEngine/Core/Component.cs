@@ -13,15 +13,10 @@ namespace UnityEngine
 		public Transform transform { get { return go.transform; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string t) { return go.tag == t; }
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName, object value = null) { go.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
@@ -32,7 +27,6 @@ namespace UnityEngine
 			get { return _enabled; }
 			set { if (_enabled != value) { _enabled = value; EngineHost.Refresh(this); } }
 		}
-		public bool isActiveAndEnabled { get { return _enabled && go.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -54,7 +48,7 @@ namespace UnityEngine
 				EngineHost.Output("Coroutine couldn't be started because the the game object '" + go.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { owner = this, name = name, root = routine };
+			var co = new Coroutine { owner = this, name = name };
 			co.stack.Push(routine);
 			EngineHost.coroutines.Add(co);
 			EngineHost.Advance(co);
@@ -62,8 +56,6 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(string methodName) { Stop(c => c.name == methodName); }
-		public void StopCoroutine(IEnumerator routine) { Stop(c => c.root == routine); }
-		public void StopCoroutine(Coroutine routine) { Stop(c => c == routine); }
 		public void StopAllCoroutines() { Stop(c => true); }
 		void Stop(Predicate<Coroutine> which)
 		{
@@ -75,10 +67,5 @@ namespace UnityEngine
 		{
 			EngineHost.invokes.Add(new EngineHost.Invocation { owner = this, name = methodName, due = Time.t + time, rate = repeatRate });
 		}
-		public void CancelInvoke() { EngineHost.invokes.RemoveAll(i => ReferenceEquals(i.owner, this)); }
-		public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.name == methodName); }
-		public bool IsInvoking(string methodName) { return EngineHost.invokes.Exists(i => ReferenceEquals(i.owner, this) && i.name == methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -28,7 +28,13 @@ namespace UnityEngine
 		public static void RegisterResource(string path, Func<Object> make) { resources[path] = make; }
 		public static IDisposable BuildingAssets() { assetDepth++; return new AssetScope(); }
 		sealed class AssetScope : IDisposable { public void Dispose() { assetDepth--; } }
-		public static int FrameCount { get { return Time.frameCount; } }
+
+		// The app ends: OnApplicationQuit to the live behaviours, then PlayerPrefs saved.
+		public static void Quit()
+		{
+			ForEachBehaviour(b => Send(b, "OnApplicationQuit"));
+			PlayerPrefs.Save();
+		}
 
 		public static void Run(float seconds, float dt)
 		{

@@ -27,7 +27,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public bool activeSelf { get { return activeSelf_; } internal set { activeSelf_ = value; } }
 		public bool activeInHierarchy
@@ -59,7 +58,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { foreach (var c in components) if (c is T t) return t; return default(T); }
 		public Component GetComponent(Type type) { foreach (var c in components) if (type.IsInstanceOfType(c)) return c; return null; }
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			var list = new List<T>();
@@ -72,14 +70,6 @@ namespace UnityEngine
 			list.AddRange(g.components.OfType<T>());
 			foreach (var c in g._transform.children) Collect(c.gameObject, list, inactive);
 		}
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = _transform; !(t is null); t = t.parent)
-				if (t.gameObject.activeInHierarchy) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-			return default(T);
-		}
-
-		public void SendMessage(string methodName, object value = null) { EngineHost.SendMessageToBehaviours(this, methodName, value); }
 
 		public static GameObject Find(string name)
 		{
@@ -94,12 +84,6 @@ namespace UnityEngine
 				if (!(t is null)) return t.gameObject;
 			}
 			return null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return EngineHost.objects.Where(g => !g.destroyed && g.activeInHierarchy && g.tag == tag).ToArray();
 		}
 	}
 }

@@ -7,7 +7,6 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public int buildIndex { get; internal set; }
 	}
 
 	public static class SceneManager
@@ -15,12 +14,10 @@ namespace UnityEngine.SceneManagement
 		public static Scene GetActiveScene()
 		{
 			int i = EngineHost.activeScene;
-			return new Scene { name = i < 0 ? "" : EngineHost.scenes[i].Key, buildIndex = i };
+			return new Scene { name = i < 0 ? "" : EngineHost.scenes[i].Key };
 		}
 		public static void LoadScene(string sceneName) { EngineHost.QueueLoad(EngineHost.SceneIndex(sceneName)); }
-		public static void LoadScene(int sceneBuildIndex) { EngineHost.QueueLoad(sceneBuildIndex); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return EngineHost.QueueLoad(EngineHost.SceneIndex(sceneName)); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return EngineHost.QueueLoad(sceneBuildIndex); }
 	}
 }
 
@@ -52,7 +49,6 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
@@ -64,8 +60,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
 	public sealed class ContextMenu : Attribute
 	{
-		public readonly string menuItem;
-		public ContextMenu(string itemName) { menuItem = itemName; }
+		public ContextMenu(string itemName) { }
 	}
 
 	public static class Physics

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public Vector3 localScale { get; set; } = Vector3.one;
 
 		public Transform parent { get { return _parent; } set { SetParent(value, true); } }
-		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			Vector3 pos = position, scale = lossyScale;
@@ -41,9 +40,6 @@ namespace UnityEngine
 		public Transform root { get { return _parent is null ? this : _parent.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public void SetAsFirstSibling() { if (!(_parent is null)) { _parent.children.Remove(this); _parent.children.Insert(0, this); } }
-		public void SetAsLastSibling() { if (!(_parent is null)) { _parent.children.Remove(this); _parent.children.Add(this); } }
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.parent = null; }
 
 		public Transform Find(string n)
 		{
@@ -76,9 +72,6 @@ namespace UnityEngine
 		public Vector3 lossyScale { get { return _parent is null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{

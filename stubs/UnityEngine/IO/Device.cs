@@ -1,6 +1,4 @@
 // Stand-in for Unity's Camera (orthographic), Screen, SystemInfo, Application, Debug and RuntimePlatform.
-using System;
-using System.IO;
 
 namespace UnityEngine
 {
@@ -11,9 +9,6 @@ namespace UnityEngine
 		static Camera cachedMain;
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public float fieldOfView = 60f;
-		public float depth;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000f;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
 		public static Camera main
@@ -30,8 +25,6 @@ namespace UnityEngine
 		static bool IsMain(Camera c) { return c != null && c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera"; }
 
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 
 		// Viewport (0..1) <-> world for an orthographic view centred on the camera's position; z is depth from the camera.
 		public Vector3 ViewportToWorldPoint(Vector3 v)
@@ -54,46 +47,19 @@ namespace UnityEngine
 	{
 		public static int width { get { return EngineHost.ScreenWidth; } }
 		public static int height { get { return EngineHost.ScreenHeight; } }
-		public static float dpi { get { return 320f; } }
 		public static int sleepTimeout { get; set; } = -2;
 	}
 
-	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
-
 	public static class SystemInfo
 	{
-		static string deviceId;
 		public static int systemMemorySize { get { return EngineHost.SystemMemorySize; } }
 		public static int graphicsMemorySize { get { return 512; } }
 		public static string operatingSystem { get { return "Android OS 8.0.0 / API-26"; } }
-		public static string deviceModel { get { return "Stand-in Phone"; } }
-		public static string deviceName { get { return "stand-in"; } }
-		// A random id made once and kept in the save folder, like a device's own id.
-		public static string deviceUniqueIdentifier
-		{
-			get
-			{
-				string path = Path.Combine(EngineHost.SaveFolder, "device_id"), deviceId = null;
-				if (File.Exists(path)) deviceId = File.ReadAllText(path).Trim();
-				if (string.IsNullOrEmpty(deviceId))
-				{
-					deviceId = Guid.NewGuid().ToString("N");
-					Directory.CreateDirectory(EngineHost.SaveFolder);
-					File.WriteAllText(path, deviceId);
-				}
-				return deviceId;
-			}
-		}
 	}
 
 	public static class Application
 	{
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static string version { get { return "1.0"; } }
-		public static int targetFrameRate { get; set; } = -1;
-		public static string persistentDataPath { get { return Path.GetFullPath(EngineHost.SaveFolder); } }
 		public static void OpenURL(string url) { EngineHost.Output("OpenURL: " + url); }
 		public static void Quit() { EngineHost.Output("Application.Quit"); }
 	}
@@ -101,8 +67,5 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { EngineHost.Output(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { Log("Warning: " + message); }
-		public static void LogError(object message) { Log("Error: " + message); }
-		public static void LogException(Exception e) { Log("Exception: " + e); }
 	}
 }

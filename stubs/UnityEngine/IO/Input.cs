@@ -12,7 +12,6 @@ namespace UnityEngine
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
@@ -26,18 +25,13 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> keyQueue = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		static Touch[] current = new Touch[0];
-		static bool buttonDown, buttonUp, buttonHeld;
+		static bool buttonDown;
 
 		public static Vector3 mousePosition { get; private set; }
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool GetMouseButtonDown(int b) { return b == 0 && buttonDown; }
-		public static bool GetMouseButtonUp(int b) { return b == 0 && buttonUp; }
-		public static bool GetMouseButton(int b) { return b == 0 && buttonHeld; }
 		public static bool GetKeyDown(KeyCode k) { return keysDown.Contains(k); }
-		public static bool GetKey(KeyCode k) { return keysDown.Contains(k); }
 		public static int touchCount { get { return current.Length; } }
 		public static Touch GetTouch(int i) { return current[i]; }
-		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 
 		internal static void QueueMouse(bool down, Vector3 pos) { mouseQueue.Enqueue(new MouseEvent { down = down, pos = pos }); }
 		internal static void QueueTouches(Touch[] t) { touchQueue.Enqueue(t ?? new Touch[0]); }
@@ -46,7 +40,7 @@ namespace UnityEngine
 		// Frame step 2: one queued mouse event and one queued touch set per frame; queued keys all at once.
 		internal static void BeginFrame()
 		{
-			buttonDown = buttonUp = false;
+			buttonDown = false;
 			current = touchQueue.Count > 0 ? touchQueue.Dequeue() : new Touch[0];
 			keysDown.Clear();
 			keysDown.UnionWith(keyQueue);
@@ -54,8 +48,7 @@ namespace UnityEngine
 			if (mouseQueue.Count == 0) return;
 			MouseEvent e = mouseQueue.Dequeue();
 			mousePosition = e.pos;
-			buttonHeld = e.down;
-			if (!e.down) { buttonUp = true; return; }
+			if (!e.down) return;
 			buttonDown = true;
 			Camera cam = Camera.main;
 			if (cam == null) return;
@@ -67,7 +60,7 @@ namespace UnityEngine
 		{
 			mouseQueue.Clear(); touchQueue.Clear(); keyQueue.Clear(); keysDown.Clear();
 			current = new Touch[0];
-			buttonDown = buttonUp = buttonHeld = false;
+			buttonDown = false;
 			mousePosition = Vector3.zero;
 		}
 	}

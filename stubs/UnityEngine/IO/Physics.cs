@@ -84,8 +84,8 @@ namespace UnityEngine
 			touching = now;
 			foreach (var (a, b) in begun)
 			{
-				if (a != null && b != null) EngineHost.SendMessageToBehaviours(a.gameObject, "OnCollisionEnter2D", new Collision2D(b, a));
-				if (a != null && b != null) EngineHost.SendMessageToBehaviours(b.gameObject, "OnCollisionEnter2D", new Collision2D(a, b));
+				if (a != null && b != null) EngineHost.SendMessageToBehaviours(a.gameObject, "OnCollisionEnter2D", new Collision2D());
+				if (a != null && b != null) EngineHost.SendMessageToBehaviours(b.gameObject, "OnCollisionEnter2D", new Collision2D());
 			}
 		}
 	}
@@ -128,12 +128,6 @@ namespace UnityEngine
 			if (s.HasValue && offset == Vector2.zero) offset = s.Value.center;
 		}
 		internal override Bounds LocalBox() { Vector2 s = size; return new Bounds(offset, s); }
-	}
-
-	public class CircleCollider2D : Collider2D
-	{
-		public float radius = 0.5f;
-		internal override Bounds LocalBox() { return new Bounds(offset, new Vector3(radius * 2, radius * 2, 0)); }
 	}
 
 	public class PolygonCollider2D : Collider2D
@@ -197,29 +191,14 @@ namespace UnityEngine
 
 	public class Collision2D
 	{
-		public Collider2D collider { get; private set; }
-		public Collider2D otherCollider { get; private set; }
-		public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
-		public Vector2 relativeVelocity { get; private set; }
-		internal Collision2D(Collider2D hit, Collider2D self)
-		{
-			collider = hit;
-			otherCollider = self;
-			Rigidbody2D a = hit.attachedRigidbody, b = self.attachedRigidbody;
-			relativeVelocity = (a != null ? a.velocity : Vector2.zero) - (b != null ? b.velocity : Vector2.zero);
-		}
+		internal Collision2D() { }
 	}
 
 	public class CharacterController : Component
 	{
-		public bool isGrounded { get; private set; }
-		public Vector3 velocity { get; private set; }
 		public CollisionFlags Move(Vector3 motion)
 		{
 			transform.position += motion;
-			velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
 			return CollisionFlags.None;
 		}
 	}

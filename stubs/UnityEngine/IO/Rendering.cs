@@ -1,7 +1,6 @@
 // Stand-in for Unity's renderers, sprites, textures, materials, TextMesh, Animator, ParticleSystem and audio:
 // they keep their settings and report sizes and timings; nothing is drawn, animated or heard.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 
@@ -9,7 +8,6 @@ namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextAlignment { Left, Center, Right }
 
 	public class Texture : Object
 	{
@@ -30,7 +28,6 @@ namespace UnityEngine
 		Color[] P { get { return pixels ?? (pixels = new Color[width * height]); } }
 		public Color GetPixel(int x, int y) { return P[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) P[y * width + x] = c; }
-		public Color[] GetPixels() { return GetPixels(0, 0, width, height); }
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
 		{
 			var r = new Color[blockWidth * blockHeight];
@@ -38,7 +35,6 @@ namespace UnityEngine
 				for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = GetPixel(x + i, y + j);
 			return r;
 		}
-		public void SetPixels(Color[] c) { Array.Copy(c, P, Math.Min(c.Length, P.Length)); }
 		public void Apply() { }
 		// Nothing is drawn, so the screen reads as the main camera's background colour.
 		public void ReadPixels(Rect source, int destX, int destY)
@@ -96,9 +92,7 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Color color = Color.white;
-		public Texture mainTexture;
 		public Material() { name = "Default-Material"; }
-		public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; }
 	}
 
 	public class Sprite : Object
@@ -109,10 +103,6 @@ namespace UnityEngine
 		Texture2D tex;
 		// A sprite made without a texture (a placeholder) gets a blank one of its own size.
 		public Texture2D texture { get { return tex ?? (tex = new Texture2D((int)_rect.width, (int)_rect.height) { name = name }); } }
-		public Rect rect { get { return _rect; } }
-		public Rect textureRect { get { return _rect; } }
-		public float pixelsPerUnit { get { return ppu; } }
-		public Vector2 pivot { get { return new Vector2(_pivot.x * _rect.width, _pivot.y * _rect.height); } }
 		// Local bounds in world units around the pivot.
 		public Bounds bounds
 		{
@@ -135,8 +125,6 @@ namespace UnityEngine
 		public int sortingOrder;
 		public string sortingLayerName = "Default";
 		public Material material { get { return mat ?? (mat = new Material()); } set { mat = value; } }
-		public Material sharedMaterial { get { return material; } set { mat = value; } }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
@@ -146,7 +134,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 		public override Bounds bounds
 		{
 			get { return sprite == null ? base.bounds : Physics2D.WorldBox(transform, sprite.bounds); }
@@ -178,29 +165,16 @@ namespace UnityEngine
 	public class TextMesh : Component
 	{
 		public string text = "";
-		public Color color = Color.white;
 		public int fontSize;
 		public float characterSize = 1f;
 		public TextAnchor anchor = TextAnchor.UpperLeft;
-		public TextAlignment alignment = TextAlignment.Left;
 	}
 
 	public class Animator : Behaviour
 	{
-		readonly Dictionary<string, object> values = new Dictionary<string, object>();
-		readonly HashSet<string> triggers = new HashSet<string>();
 		public float speed = 1f;
-		public string currentState { get; private set; }
-		public void SetTrigger(string name) { triggers.Add(name); }
-		public void ResetTrigger(string name) { triggers.Remove(name); }
-		public bool IsTriggerSet(string name) { return triggers.Contains(name); }
-		public void SetBool(string name, bool v) { values[name] = v; }
-		public void SetFloat(string name, float v) { values[name] = v; }
-		public void SetInteger(string name, int v) { values[name] = v; }
-		public bool GetBool(string name) { return values.TryGetValue(name, out object v) && (bool)v; }
-		public float GetFloat(string name) { return values.TryGetValue(name, out object v) ? (float)v : 0f; }
-		public int GetInteger(string name) { return values.TryGetValue(name, out object v) ? (int)v : 0; }
-		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { currentState = stateName; }
+		public void SetTrigger(string name) { }
+		public void ResetTrigger(string name) { }
 	}
 
 	// Emits nothing; a non-looping system is alive for duration + startLifetime of scaled time after it starts.
@@ -210,8 +184,7 @@ namespace UnityEngine
 		float startTime = -1f;
 		bool playing, controlled;
 		public bool loop, playOnAwake = true, enableEmission = true;
-		public float duration = 1f, startLifetime = 1f, startSpeed = 5f, startSize = 1f, playbackSpeed = 1f;
-		public Color startColor = Color.white;
+		public float duration = 1f, startLifetime = 1f;
 
 		public bool isPlaying
 		{
@@ -222,25 +195,13 @@ namespace UnityEngine
 				return playing;
 			}
 		}
-		public bool isStopped { get { return !isPlaying; } }
 		public bool IsAlive(bool withChildren = true) { return isPlaying; }
 		public void Play(bool withChildren = true) { controlled = playing = true; startTime = Time.time; }
-		public void Stop(bool withChildren = true) { controlled = true; playing = false; }
-		public void Pause(bool withChildren = true) { Stop(withChildren); }
-		public void Clear(bool withChildren = true) { }
-		public void Emit(int count) { }
 	}
 
 	public class AudioClip : Object
 	{
-		public float length { get; private set; } = 1f;
-		public int samples { get; private set; } = 44100;
-		public int frequency { get; private set; } = 44100;
-		public int channels { get; private set; } = 1;
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };
-		}
+		public float length { get; } = 1f;
 	}
 
 	// isPlaying holds from Play until Stop, or until the clip's length of unscaled time has gone (never when looping).
@@ -249,8 +210,8 @@ namespace UnityEngine
 		float endTime;
 		bool playing;
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
-		public bool loop, mute, playOnAwake = true;
+		public float volume = 1f;
+		public bool loop;
 
 		public bool isPlaying
 		{
@@ -261,9 +222,17 @@ namespace UnityEngine
 			playing = true;
 			endTime = Time.realtimeSinceStartup + (clip != null ? clip.length : 0f);
 		}
-		public void PlayOneShot(AudioClip c, float volumeScale = 1f) { }
 		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f) { }
+		// As in the engine: a "One shot audio" object plays the clip there and is destroyed when it ends.
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)
+		{
+			var go = new GameObject("One shot audio");
+			go.transform.position = position;
+			var source = go.AddComponent<AudioSource>();
+			source.clip = clip;
+			source.volume = volume;
+			source.Play();
+			Destroy(go, clip != null ? clip.length : 0f);
+		}
 	}
 }

@@ -36,8 +36,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int v) { Remove(key); S.ints[key] = v; Save(); }
 		public static void SetFloat(string key, float v) { Remove(key); S.floats[key] = v; Save(); }
 		public static void SetString(string key, string v) { Remove(key); S.strings[key] = v ?? ""; Save(); }
-		public static void DeleteKey(string key) { Remove(key); Save(); }
-		public static void DeleteAll() { store = new Store(); Save(); }
 		static void Remove(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); }
 
 		public static void Save()
@@ -107,8 +105,6 @@ namespace UnityEngine
 		public byte[] bytes { get; private set; } = new byte[0];
 		public string error { get; private set; }
 		public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
 		bool IWaitable.IsDone { get { return true; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
@@ -161,7 +157,6 @@ namespace UnityEngine
 		}
 		static int BE(byte[] b, int i) { return b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3]; }
 
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
 		public void Dispose() { }
 	}
 }

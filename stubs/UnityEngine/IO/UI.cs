@@ -10,8 +10,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
 	}
 }
@@ -21,7 +19,6 @@ namespace UnityEngine
 	// Anchors are taken as the parent's centre, so anchoredPosition is the local x, y.
 	public class RectTransform : Transform
 	{
-		public Vector2 sizeDelta = new Vector2(100, 100);
 		public Vector2 anchoredPosition
 		{
 			get { return localPosition; }
@@ -32,38 +29,27 @@ namespace UnityEngine
 	public class CanvasRenderer : Component
 	{
 		float alpha = 1f;
-		Color color = Color.white;
 		public void SetAlpha(float a) { alpha = a; }
 		public float GetAlpha() { return alpha; }
-		public void SetColor(Color c) { color = c; }
-		public Color GetColor() { return color; }
 	}
 }
 
 namespace UnityEngine.UI
 {
-	public class Graphic : Behaviour
-	{
-		public Color color = Color.white;
-		public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
-	}
+	public class Graphic : Behaviour { }
 
 	public class Text : Graphic
 	{
 		public string text = "";
-		public int fontSize = 14;
 	}
 
 	public class Image : Graphic
 	{
 		public Sprite sprite;
-		public float fillAmount = 1f;
-		public bool preserveAspect;
 	}
 
 	public class Button : Behaviour
 	{
-		public bool interactable = true;
 		public Events.UnityEvent onClick { get; } = new Events.UnityEvent();
 	}
 }

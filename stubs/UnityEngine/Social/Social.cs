@@ -1,6 +1,6 @@
 // Stands in for Unity's social API (UnityEngine.Social, UnityEngine.SocialPlatforms) and the
 // platform game service behind it (sign-in, leaderboards, cloud save). Nothing leaves the process:
-// the service signs in the local player and records what it is given, for tests to read.
+// the service signs in the local player, records what it is given, for tests to read, and prints a line for each score and save.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -29,8 +29,6 @@ namespace UnityEngine.SocialPlatforms
 	{
 		void Authenticate(Action<bool> callback);
 		bool authenticated { get; }
-		string userName { get; }
-		string id { get; }
 	}
 
 	public interface ISocialPlatform
@@ -52,8 +50,6 @@ namespace UnityEngine.SocialPlatforms
 
 		public ILocalUser localUser { get { return this; } }
 		public bool authenticated { get { return signedIn; } }
-		public string userName { get { return signedIn ? "Local Player" : string.Empty; } }
-		public string id { get { return signedIn ? "0" : string.Empty; } }
 
 		public void Authenticate(Action<bool> callback)
 		{
@@ -64,6 +60,7 @@ namespace UnityEngine.SocialPlatforms
 		public void ReportScore(long score, string board, Action<bool> callback)
 		{
 			if (signedIn) ReportedScores.Add(new KeyValuePair<string, long>(board, score));
+			if (signedIn) EngineHost.Output("[social] score " + score + " to " + board);
 			if (callback != null) callback(signedIn);
 		}
 
@@ -71,6 +68,7 @@ namespace UnityEngine.SocialPlatforms
 		public void SaveGame(string slot, string data, Action<bool> callback)
 		{
 			if (signedIn) SavedGames[slot] = data;
+			if (signedIn) EngineHost.Output("[social] cloud save " + slot + " (" + data.Length + " bytes)");
 			if (callback != null) callback(signedIn);
 		}
 	}
