@@ -59,16 +59,22 @@ namespace UnityEngine.SocialPlatforms
 
 		public void ReportScore(long score, string board, Action<bool> callback)
 		{
-			if (signedIn) ReportedScores.Add(new KeyValuePair<string, long>(board, score));
-			if (signedIn) EngineHost.Output("[social] score " + score + " to " + board);
+			if (signedIn)
+			{
+				ReportedScores.Add(new KeyValuePair<string, long>(board, score));
+				EngineHost.Output("[social] score " + score + " to " + board);
+			}
 			if (callback != null) callback(signedIn);
 		}
 
 		/// <summary>Cloud save (the platform plugin's saved-game call): replaces the slot's data.</summary>
 		public void SaveGame(string slot, string data, Action<bool> callback)
 		{
-			if (signedIn) SavedGames[slot] = data;
-			if (signedIn) EngineHost.Output("[social] cloud save " + slot + " (" + data.Length + " bytes)");
+			if (signedIn)
+			{
+				SavedGames[slot] = data;
+				EngineHost.Output("[social] cloud save " + slot + " (" + data.Length + " bytes)");
+			}
 			if (callback != null) callback(signedIn);
 		}
 	}
