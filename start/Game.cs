@@ -12,7 +12,6 @@ namespace GameStart
 	public static class Game
 	{
 		public const float Step = 1f / 30f;
-		public static bool Quit;
 		static string serverApi, serverConfig, serverData;
 
 		// Settings: --seed N, --save DIR, --api URL, --config URL, --low-memory, --server-data DIR (or GAME_SEED, GAME_SAVE_DIR,
@@ -22,7 +21,6 @@ namespace GameStart
 		{
 			EngineHost.Reset();
 			ResetStatics();
-			Quit = false;
 			string seed = Environment.GetEnvironmentVariable("GAME_SEED") ?? "1";
 			string api = Environment.GetEnvironmentVariable("GAME_API_URL");
 			string config = Environment.GetEnvironmentVariable("GAME_CONFIG_URL");
@@ -133,7 +131,7 @@ namespace GameStart
 					break;
 				case "wait": EngineHost.Run(F(a[1]), Step); break;
 				case "show": Show(); break;
-				case "quit": Quit = true; EngineHost.Quit(); break;
+				case "quit": EngineHost.Quit(); break;
 				default: Print("unknown command: " + a[0]); break;
 			}
 		}

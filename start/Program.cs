@@ -1,5 +1,6 @@
 // The start program: boots the game on the stand-in engine, then plays the commands read from standard input.
 using System;
+using UnityEngine;
 
 namespace GameStart
 {
@@ -9,9 +10,9 @@ namespace GameStart
 		{
 			Game.Boot(args);
 			string line;
-			while (!Game.Quit && (line = Console.ReadLine()) != null)
+			while (!EngineHost.HasQuit && (line = Console.ReadLine()) != null)
 				Console.Write(Game.Execute(line));
-			if (!Game.Quit) Console.Write(Game.Execute("quit"));
+			Console.Write(Game.Execute("quit"));
 		}
 	}
 }

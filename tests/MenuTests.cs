@@ -6,7 +6,8 @@ namespace GameTests
 	public class MenuTests : GameTest
 	{
 		// The menu scene (jobs 30, 32): settings changed from the menu are applied to the menu music, saved on Close and kept
-		// at the next start; Play reaches the chapter 1 map, whose waterfall plays at the sound volume.
+		// at the next start, after the back key has ended the app; Play reaches the chapter 1 map, whose waterfall plays at
+		// the sound volume.
 		[Fact]
 		public void SettingsAreSavedAndPlayReachesTheMap()
 		{
@@ -27,7 +28,11 @@ namespace GameTests
 			Assert.Equal(100, PlayerPrefs.GetInt("Music-Volume"));
 			Do("tap Settings", "wait 1", "tap SoundButton", "tap SoundReduce", "tap Close", "wait 1");
 
+			// The back key in the menu ends the app: the start reads no more commands, and the session time is saved.
+			Do("key escape");
+			Assert.True(EngineHost.HasQuit);
 			Boot();
+			Assert.True(PlayerPrefs.GetFloat("totalsessiontime") > 4);
 			Assert.Equal(80, SoundManager.current.SoundVolume);
 			Assert.Equal(1f, MainMenu.current.GetComponent<AudioSource>().volume, 3);
 			Do("tap Play", "wait 2");

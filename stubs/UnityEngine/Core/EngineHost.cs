@@ -29,16 +29,19 @@ namespace UnityEngine
 		public static IDisposable BuildingAssets() { assetDepth++; return new AssetScope(); }
 		sealed class AssetScope : IDisposable { public void Dispose() { assetDepth--; } }
 
-		// The app ends: OnApplicationQuit to the live behaviours, then PlayerPrefs saved.
+		// The app ends, once: OnApplicationQuit to the live behaviours, then PlayerPrefs saved. HasQuit tells the host.
+		public static bool HasQuit { get; private set; }
 		public static void Quit()
 		{
+			if (HasQuit) return;
+			HasQuit = true;
 			ForEachBehaviour(b => Send(b, "OnApplicationQuit"));
 			PlayerPrefs.Save();
 		}
 
 		public static void Run(float seconds, float dt)
 		{
-			for (double done = 0; done < seconds - 1e-6; done += dt) Step(dt);
+			for (double done = 0; !HasQuit && done < seconds - 1e-6; done += dt) Step(dt);
 		}
 
 		public static void Step(float dt)
@@ -78,6 +81,7 @@ namespace UnityEngine
 			scenes.Clear(); resources.Clear(); resourceCache.Clear();
 			suspend = assetDepth = 0;
 			activeScene = pendingScene = -1;
+			HasQuit = false;
 			Time.Reset();
 			Input.ResetState();
 			PlayerPrefs.Reload();

@@ -61,7 +61,7 @@ namespace UnityEngine
 	{
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static void OpenURL(string url) { EngineHost.Output("OpenURL: " + url); }
-		public static void Quit() { EngineHost.Output("Application.Quit"); }
+		public static void Quit() { EngineHost.Output("Application.Quit"); EngineHost.Quit(); }
 	}
 
 	public static class Debug
