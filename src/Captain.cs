@@ -54,6 +54,8 @@ public class Captain : MonoBehaviour {
 	void Init(){
 		if(anim == null){
 			anim = GetComponent<Animator>();
+		}
+		if(audioSource == null){
 			spriteRenderer = GetComponent<SpriteRenderer>();
 			audioSource = GetComponent<AudioSource>();
 			audioSource.volume = SoundManager.current.SoundVolume / 100f;
@@ -76,6 +78,7 @@ public class Captain : MonoBehaviour {
 	/// </summary>
 	public void Spell(string input, bool laugh){
 		StopAllCoroutines();
+		anim.speed = 1f;
 		anim.ResetTrigger("talk");
 		anim.ResetTrigger("idle");
 		anim.enabled = false;
@@ -256,7 +259,7 @@ public class Captain : MonoBehaviour {
 	
 	/// <summary>
 	/// StopAllCoroutines ends any running Spell or laugh so that its closing Idle can't cut this
-	/// one short.
+	/// one short; the Animator a stopped Spell left off is turned back on.
 	/// </summary>
 	void Talk(float duration){
 		
@@ -265,6 +268,8 @@ public class Captain : MonoBehaviour {
 		Init();
 		
 		StopAllCoroutines();
+		anim.enabled = true;
+		anim.speed = 1f;
 		anim.ResetTrigger("idle");
 		StartCoroutine(_Talk(duration));
 	}
@@ -293,6 +298,7 @@ public class Captain : MonoBehaviour {
 		StopAllCoroutines();
 		Init();
 		anim.enabled = true;
+		anim.speed = 1f;
 		anim.ResetTrigger("idle");
 		anim.ResetTrigger("talk");
 		anim.ResetTrigger("angry");
@@ -327,7 +333,8 @@ public class Captain : MonoBehaviour {
 			int rnd = Random.Range(0, 2);
 			if(rnd == 0){
 				// Slowing the talk animation to 0.2 gives the sigh a drawn-out mouth. The speed
-				// has to be reset to 1, or later animations stay slow.
+				// has to be reset to 1, or later animations stay slow; Spell, Talk and Idle reset
+				// it too when they stop this wait.
 				anim.speed = 0.2f;
 				yield return new WaitForSeconds(0.4f);
 				PlaySound(Sigh);

@@ -132,7 +132,7 @@ public class DailySpin : MonoBehaviour {
 		{
 			while(Wheel.transform.rotation.eulerAngles.z % 36 > 26.0f)
 			{
-				Wheel.transform.Rotate (new Vector3 (0, 0, 5.0f * Time.deltaTime));
+				Wheel.transform.Rotate (new Vector3 (0, 0, -5.0f * Time.deltaTime));
 				yield return null;
 			}
 		}
@@ -140,7 +140,7 @@ public class DailySpin : MonoBehaviour {
 		{
 			while(Wheel.transform.rotation.eulerAngles.z % 36 < 26.0f)
 			{
-				Wheel.transform.Rotate (new Vector3 (0, 0, -5.0f * Time.deltaTime));
+				Wheel.transform.Rotate (new Vector3 (0, 0, 5.0f * Time.deltaTime));
 				yield return null;
 			}
 		}

@@ -223,13 +223,14 @@ public class LevelMapManager : MonoBehaviour {
 				if(MapPirates[3]) weHaveToCreateManAvatars = false;
 			}
 			
-			// Story pirates are hidden once the player has gone past their dialogue stage.
+			// Story pirates are hidden once the player has gone past their dialogue stage; Roger
+			// stays on the visit that plays his stage 48 gem dialogue.
 			if(ScoreManager.instance().GetLastUnlockedLevel()>=18 && MapPirates[0] != null)
 			{
 				MapPirates[0].SetActive(false);
 			}
 			
-			if(ScoreManager.instance().GetLastUnlockedLevel()>=49 && MapPirates[1] != null)
+			if(ScoreManager.instance().GetLastUnlockedLevel()>=49 && UnlockELevelffect!=48 && MapPirates[1] != null)
 			{
 				MapPirates[1].SetActive(false);
 			}
@@ -239,7 +240,7 @@ public class LevelMapManager : MonoBehaviour {
 				MapPirates[2].SetActive(false);
 			}
 			
-			if(ScoreManager.instance().GetLastUnlockedLevel()>=78 && MapPirates[3] != null)
+			if(ScoreManager.instance().GetLastUnlockedLevel()>=79 && MapPirates[3] != null)
 			{
 				MapPirates[3].SetActive(false);
 			}
@@ -579,14 +580,18 @@ public class LevelMapManager : MonoBehaviour {
 		{
 			if(Input.GetTouch(0).phase == TouchPhase.Began)
 			{
-				mousePosition = (UnityEngine.Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position)); 
-				mouseClick = true;
+				hasMoved = false;
 			}
-			// A finger that moves in the same frame it began is treated as a drag of the map, not
-			// a tap.
+			// A finger that moves before it lifts is a drag of the map, so the tap is read when
+			// the finger lifts.
 			if(Input.GetTouch(0).phase == TouchPhase.Moved)
 			{
-				mouseClick = false;
+				hasMoved = true;
+			}
+			if(Input.GetTouch(0).phase == TouchPhase.Ended)
+			{
+				mousePosition = (UnityEngine.Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position)); 
+				mouseClick = true;
 			}
 		}
 		

@@ -149,9 +149,9 @@ public class LevelSelection : MonoBehaviour
 		public void NextPage ()
 		{
 				DropBoardSound.Play ();
-				// Cancel any running drop, slide or shake so two transitions never move the board
-				// at once.
-				StopAllCoroutines ();
+				// Cancel any running slide or shake so two transitions never move the board at
+				// once; the drop at scene start and a button's zoom run on to their end.
+				StopCoroutine ("SlideIn");
 				StartCoroutine (ButtonClickEffect (NextButton));
 				StartCoroutine (ShowNextPage ());
 		}
@@ -159,7 +159,7 @@ public class LevelSelection : MonoBehaviour
 		public void PrevPage ()
 		{
 				DropBoardSound.Play ();
-				StopAllCoroutines ();
+				StopCoroutine ("SlideIn");
 				StartCoroutine (ButtonClickEffect (PrevButton));
 				StartCoroutine (ShowPrevPage ());
 		}
@@ -171,13 +171,13 @@ public class LevelSelection : MonoBehaviour
 				// right with the next page.
 				while (MapRef.transform.localPosition.x > -10.0f) {
 						transform.localPosition = new Vector3 (transform.localPosition.x - slideSpeed * Time.deltaTime / 20f, transform.localPosition.y, transform.localPosition.z);
-						MapRef.transform.localPosition = new Vector3 (MapRef.transform.localPosition.x - slideSpeed * Time.deltaTime, MapRef.transform.localPosition.y, MapRef.transform.localScale.z);
+						MapRef.transform.localPosition = new Vector3 (MapRef.transform.localPosition.x - slideSpeed * Time.deltaTime, MapRef.transform.localPosition.y, MapRef.transform.localPosition.z);
 						BoardRef.transform.localRotation = Quaternion.Lerp (BoardRef.transform.localRotation, Quaternion.Euler (new Vector3 (0, 0, -2.0f)), Time.deltaTime * 10);
 						yield return null;
 				}
 				MapRef.transform.localPosition = new Vector3 (10.0f, MapRef.transform.localPosition.y, MapRef.transform.localPosition.z);
 				page++;
-				StartCoroutine (SlideIn (true));
+				StartCoroutine ("SlideIn", true);
 				yield return null;
 		}
 
@@ -185,13 +185,13 @@ public class LevelSelection : MonoBehaviour
 		{
 				while (MapRef.transform.localPosition.x < 10.0f) {
 						transform.localPosition = new Vector3 (transform.localPosition.x + slideSpeed * Time.deltaTime / 20f, transform.localPosition.y, transform.localPosition.z);
-						MapRef.transform.localPosition = new Vector3 (MapRef.transform.localPosition.x + slideSpeed * Time.deltaTime, MapRef.transform.localPosition.y, MapRef.transform.localScale.z);
+						MapRef.transform.localPosition = new Vector3 (MapRef.transform.localPosition.x + slideSpeed * Time.deltaTime, MapRef.transform.localPosition.y, MapRef.transform.localPosition.z);
 						BoardRef.transform.localRotation = Quaternion.Lerp (BoardRef.transform.localRotation, Quaternion.Euler (new Vector3 (0, 0, 2.0f)), Time.deltaTime * 10);
 						yield return null;
 				}
 				MapRef.transform.localPosition = new Vector3 (-10.0f, MapRef.transform.localPosition.y, MapRef.transform.localPosition.z);
 				page--;
-				StartCoroutine (SlideIn (false));
+				StartCoroutine ("SlideIn", false);
 				yield return null;
 		}
 
@@ -210,7 +210,7 @@ public class LevelSelection : MonoBehaviour
 								if (newXPosition < 0.0f) {
 										newXPosition = 0.0f;
 								}
-								MapRef.transform.localPosition = new Vector3 (newXPosition, MapRef.transform.localPosition.y, MapRef.transform.localScale.z);
+								MapRef.transform.localPosition = new Vector3 (newXPosition, MapRef.transform.localPosition.y, MapRef.transform.localPosition.z);
 								transform.localPosition = new Vector3 (transform.localPosition.x - slideSpeed * Time.deltaTime / 20f, transform.localPosition.y, transform.localPosition.z);
 								yield return null;
 						}
@@ -222,7 +222,7 @@ public class LevelSelection : MonoBehaviour
 								}
 			
 								transform.localPosition = new Vector3 (transform.localPosition.x + slideSpeed * Time.deltaTime / 20f, transform.localPosition.y, transform.localPosition.z);
-								MapRef.transform.localPosition = new Vector3 (newXPosition, MapRef.transform.localPosition.y, MapRef.transform.localScale.z);
+								MapRef.transform.localPosition = new Vector3 (newXPosition, MapRef.transform.localPosition.y, MapRef.transform.localPosition.z);
 								yield return null;
 						}
 				}

@@ -41,7 +41,8 @@ namespace GameTests
 		}
 
 		// Job 14: the camera opens on the newest level, markers show up to it with their stars, the chapter 1 props follow
-		// progress; one finger pans the map, two fingers zoom within 5-16.
+		// progress; one finger pans the map (also from a marker, whose level then doesn't start), two fingers zoom within
+		// 5-16.
 		[Fact]
 		public void MapShowsProgressPansAndZooms()
 		{
@@ -58,8 +59,10 @@ namespace GameTests
 			Assert.False(Active("ChestClosed") || Active("BridgeOpen"));
 
 			float y = CameraAt.y;
-			Do("swipe 0 100 0 97");
+			Vector3 p = Scenes.LevelPosition(50);
+			Do(FormattableString.Invariant($"swipe {p.x} {p.y} {p.x} {p.y - 3}"), "wait 1.5");
 			Assert.True(CameraAt.y > y + 2.5f);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<LoadingBoard>());
 			Camera cam = Camera.main;
 			Vector3 c = new Vector3(360, 640, 0);
 			for (int i = 0; i < 3; i++)
@@ -71,7 +74,8 @@ namespace GameTests
 			Assert.Equal(5f, cam.orthographicSize, 3);
 		}
 
-		// Job 15: the level picker pages by Next and Prev, Back returns to the menu, a tile starts its level.
+		// Job 15: the level picker pages by Next and Prev (the board still lands when Next is tapped as it drops in), Back
+		// returns to the menu, a tile starts its level.
 		[Fact]
 		public void LevelPickerPagesAndStartsALevel()
 		{
@@ -87,7 +91,9 @@ namespace GameTests
 			Assert.Equal(21, first());
 			Do("tap Back", "wait 2");
 			Assert.Equal("MenuLevel", Scene);
-			Do("tap Levels", "wait 2", "tap Next", "wait 3", "tap -0.9 3.5", "wait 3");
+			Do("tap Levels", "wait 1", "tap Next", "wait 3"); // Next while the board drops in
+			Assert.Equal(3.8f, Find("Board").transform.position.y, 2);
+			Do("tap -0.9 3.5", "wait 3");
 			Assert.Equal("GameLevel", Scene);
 			Assert.Equal(26, LevelFactory.CurrentLevel);
 		}
@@ -169,12 +175,15 @@ namespace GameTests
 			return o;
 		}
 
-		// Job 17: the first-run intro plays to its end and reveals level 1; Crusty's, Little Pete's and Mr Web's stories
-		// play when their level is the newest (Mr Web's is skipped), and the player's avatar is then placed.
+		// Job 17: the first-run intro plays to its end (with the Captain's Animator set beforehand) and reveals level 1;
+		// Crusty's, Little Pete's and Mr Web's stories play when their level is the newest (Mr Web's is skipped), and the
+		// player's avatar is then placed.
 		[Fact]
 		public void IntroAndChapter1StoriesEnd()
 		{
 			Boot();
+			Captain captain = Prefabs.Get("@Captain").GetComponent<Captain>();
+			captain.anim = captain.GetComponent<Animator>(); // as the Inspector may set it
 			Do("tap Play");
 			WaitFor(() => Active("SkipButton"), 3);
 			WaitFor(() => !Active("SkipButton"), 20);
@@ -223,8 +232,8 @@ namespace GameTests
 
 		static int Boosters { get { return Enumerable.Range(0, 5).Sum(i => ScoreManager.instance().GetBoosterCount(i)); } }
 
-		// Job 21: the free spin on the server's time pays its segment and saves its counters; then only a bought spin is
-		// offered, for 50 coins, and it pays too.
+		// Job 21: the free spin on the server's time stops 26 degrees into a segment, pays it and saves its counters; then
+		// only a bought spin is offered, for 50 coins, and it pays too.
 		[Fact]
 		public void DailySpinFreeThenBought()
 		{
@@ -233,6 +242,7 @@ namespace GameTests
 			DailySpin spin = UnityEngine.Object.FindObjectOfType<DailySpin>();
 			Assert.True(spin.SpinButtons[0].activeSelf && !spin.SpinButtons[2].activeSelf);
 			Do("tap SpinButton", "wait 3", "tap SpinButton", "wait 20");
+			Assert.Equal(26f, spin.Wheel.transform.eulerAngles.z % 36, 0);
 			Assert.Equal(1, Saved("lifetime-spins"));
 			Assert.InRange(Saved("lastspin"), SessionManager.current.GetCurrentServerTime() - 30, SessionManager.current.GetCurrentServerTime());
 			int[] coinPrizes = { 10, 200, 25, 5, 15 };
