@@ -23,6 +23,7 @@ public class Crusty : MonoBehaviour {
 	public GameObject Mouth;
 	public GameObject Bubble;
 	public GameObject[] Eyebrows;
+	Vector3[] eyebrowPositions;
 	
 	public Sprite AngryFace;
 	
@@ -30,6 +31,7 @@ public class Crusty : MonoBehaviour {
 		spriteRenderer = GetComponent<SpriteRenderer>();
 		audioSource = GetComponent<AudioSource>();
 		audioSource.volume = SoundManager.current.SoundVolume / 100f;
+		eyebrowPositions = new Vector3[] { Eyebrows[0].transform.localPosition, Eyebrows[1].transform.localPosition };
 	}
 		
 	public void Sleep(float delay){
@@ -48,6 +50,8 @@ public class Crusty : MonoBehaviour {
 		Eyebrows[1].SetActive(true);
 		Mouth.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
 		Bubble.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
+		Eyebrows[0].transform.localPosition = eyebrowPositions[0];
+		Eyebrows[1].transform.localPosition = eyebrowPositions[1];
 		
 		float starttime = Time.time;
 		
@@ -61,7 +65,8 @@ public class Crusty : MonoBehaviour {
 				if(Time.time - starttime < delay){
 					// The down and up loops mirror each other. If the deadline skips some up
 					// steps, the eyebrows and scale keep the offset until Idle hides them. The
-					// scales set at the start reset these values on the next call.
+					// scales and eyebrow positions set at the start reset these values on the
+					// next call.
 					Eyebrows[0].transform.position -= new Vector3(0, 0.001f, 0f);
 					Eyebrows[1].transform.position -= new Vector3(0, 0.001f, 0f);
 					Mouth.transform.localScale -= new Vector3(0.01f, 0.008f, 0f);

@@ -29,6 +29,8 @@ public class ExplorerHead : MonoBehaviour {
 	
 	public void Mumble(int index){
 		
+		// A mumble still running would end in Idle and cut this one short.
+		StopAllCoroutines();
 		audioSource.clip = Mumbles[index];
 		audioSource.Play();
 		

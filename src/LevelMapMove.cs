@@ -109,6 +109,11 @@ public class LevelMapMove : MonoBehaviour
                 _glideForce = new Vector2(offset.x, offset.y);
                 selectedCamera.transform.localPosition -= new Vector3(offset.x, offset.y, 0);
             }
+            // A finger held still leaves nothing to glide with when it lifts.
+            if (touch.phase == TouchPhase.Stationary)
+            {
+                _glideForce = Vector2.zero;
+            }
             if (touch.phase == TouchPhase.Ended && _isDragging)
             {
                 _allowGlide = true;

@@ -33,8 +33,8 @@ public class LevelMapUIManager : MonoBehaviour
     {
         current = this;
 
-        // The shown count is capped at 999999 here and in ShowCoinsCount, but not after the shop,
-        // the spin or a video reward.
+        // The shown count is capped at 999999 here and in ShowCoinsCount, which the shop, the spin
+        // and a video reward use too.
         CoinsCounterText.GetComponent<Text>().text = Mathf.Clamp(ShopManager.current.GetCoins(), 0, 999999).ToString();
 
         //Daily Spin
@@ -146,7 +146,7 @@ public class LevelMapUIManager : MonoBehaviour
         }
 
         GetComponent<LevelMapMove>().enabled = true;
-        CoinsCounterText.GetComponent<Text>().text = ShopManager.current.GetCoins().ToString();
+        ShowCoinsCount(ShopManager.current.GetCoins());
         UICanvas.SetActive(true);
         yield return null;
     }
@@ -231,7 +231,7 @@ public class LevelMapUIManager : MonoBehaviour
         }
 
         GetComponent<LevelMapMove>().enabled = true;
-        CoinsCounterText.GetComponent<Text>().text = ShopManager.current.GetCoins().ToString();
+        ShowCoinsCount(ShopManager.current.GetCoins());
 
         ReturnButton.SetActive(true);
         ShopIconObj.SetActive(true);
@@ -393,7 +393,7 @@ public class LevelMapUIManager : MonoBehaviour
             ViewAdCoins[n].SetActive(false);
 
             coins = coins + 1;
-            CoinsCounterText.GetComponent<Text>().text = coins.ToString();
+            ShowCoinsCount(coins);
             yield return null;
         }
 
