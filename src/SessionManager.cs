@@ -34,6 +34,8 @@ public class SessionManager : MonoBehaviour {
 
 	private int LastFreeSpin = 0;
 	public int ServerTime = 0;
+	// Time.realtimeSinceStartup when ServerTime was accepted.
+	private float ServerTimeReceived = 0f;
 
 	public int LastLevel = 0;
 	public int LastLevelLoses = 0;
@@ -245,12 +247,12 @@ public class SessionManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Adds whole seconds since app start to the last accepted server time. With ServerTime still
-	/// 0, this is just the uptime.
+	/// Adds to the last accepted server time the whole seconds since it arrived. With ServerTime
+	/// still 0, this is just the uptime.
 	/// </summary>
 	public int GetCurrentServerTime()
 	{
-		return ServerTime + Mathf.FloorToInt( Time.realtimeSinceStartup);
+		return ServerTime + Mathf.FloorToInt( Time.realtimeSinceStartup - ServerTimeReceived );
 	}
 	
 	public void SetServerTime( int _serverTime )
@@ -260,6 +262,7 @@ public class SessionManager : MonoBehaviour {
 		if( _serverTime > 1000000000 )
 		{
 			ServerTime = _serverTime;
+			ServerTimeReceived = Time.realtimeSinceStartup;
 		}
 	}
 
@@ -267,7 +270,7 @@ public class SessionManager : MonoBehaviour {
 	{
 		// Uses the same formula as GetCurrentServerTime, so the stored spin moment and later
 		// checks share one clock.
-		LastFreeSpin = ServerTime + Mathf.FloorToInt( Time.realtimeSinceStartup );
+		LastFreeSpin = ServerTime + Mathf.FloorToInt( Time.realtimeSinceStartup - ServerTimeReceived );
 		SaveData();
 	}
 
@@ -281,16 +284,16 @@ public class SessionManager : MonoBehaviour {
 		}
 		else
 		{
-			// Example: ServerTime 1,700,000,000, 100 s since startup and LastFreeSpin
+			// Example: ServerTime 1,700,000,000, 100 s since it arrived and LastFreeSpin
 			// 1,699,990,000 gives 10,100 s elapsed and returns 76,299. Past 86,399 s elapsed, the
 			// spin is due and this returns 0.
-			if( ServerTime + Mathf.FloorToInt( Time.realtimeSinceStartup ) - LastFreeSpin > 86399 )
+			if( ServerTime + Mathf.FloorToInt( Time.realtimeSinceStartup - ServerTimeReceived ) - LastFreeSpin > 86399 )
 			{
 				return 0;
 			}
 			else
 			{
-				int secondFromLast = ServerTime + Mathf.FloorToInt( Time.realtimeSinceStartup ) - LastFreeSpin;
+				int secondFromLast = ServerTime + Mathf.FloorToInt( Time.realtimeSinceStartup - ServerTimeReceived ) - LastFreeSpin;
 				int timeLeft = 86399 - secondFromLast;
 				// Clamping keeps the result in 0..86399 even if LastFreeSpin is ahead of the
 				// current time.

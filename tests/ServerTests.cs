@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -44,6 +45,9 @@ namespace GameTests
 			Do("tap Play", "wait 3");
 			Assert.True(SessionManager.current.IsFreeSpinInit());
 			Assert.False(SessionManager.current.IsFreeSpinReady());
+			// A server time that comes later in the session (here at sign-in) counts on from its arrival.
+			Do("wait 120", "click AddFriends", "wait 2");
+			Assert.InRange(SessionManager.current.GetCurrentServerTime() - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), -5, 5);
 			// Without a server there is no time to trust: the spin window shows the connection error.
 			Boot("--api", "http://127.0.0.1:9/api", "--config", "http://127.0.0.1:9/x");
 			Do("tap Play", "wait 3", "click Spin", "wait 3");
