@@ -165,10 +165,10 @@ public class JMUtil
 		
 		if (Application.platform == RuntimePlatform.IPhonePlayer)
 		{
-			// Only the first character is read, so "iPhone OS 8.1" gives 8. Outside iOS, or when
-			// that character is not a digit, the result is -1.
+			// The major version before the first dot is read, so "iPhone OS 10.3" gives 10. Outside
+			// iOS the result is -1; when that part is not a number, 0.
 			string osString = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
-			float.TryParse(osString.Substring(0, 1), out version);
+			float.TryParse(osString.Split('.')[0], out version);
 		}
 		
 		return version;
@@ -344,7 +344,7 @@ public class JMUtil
 	static public Texture2D CalculateTexture(int h, int w, float r, float cx, float cy, Texture2D sourceTex ) 
 	{
 		Color[] _color = sourceTex.GetPixels(0, 0, sourceTex.width, sourceTex.height);
-		Texture2D tex = new Texture2D( h, w );
+		Texture2D tex = new Texture2D( w, h );
 		
 		// Index i maps to row i / w and column i % w, so with w = 4, i = 9 gives x = 1, y = 2. The
 		// source is read with the same index, so its row width must equal w. Pixels farther than r

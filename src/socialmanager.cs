@@ -27,6 +27,8 @@ public class SocialManager : MonoBehaviour
 	
 	private string secret = "YOUR_SERVER_SECRET";
 	private int pictureWidth = 128;
+	// Profile pictures still downloading; LoadUsersData waits for none once this is 0.
+	private int picturesLoading = 0;
 	
 	public float LastStoryPublishTime = 0;
 	
@@ -421,7 +423,7 @@ public class SocialManager : MonoBehaviour
 			if(isConnected)
 			{
 				FB.FeedShare(string.Empty,
-					new Uri(InviteLink + "/?challenger=" + (FB.IsLoggedIn ? GetFBUserId() : "guest") + "&ref=invite&platform=iOS"), 
+					new Uri(InviteLink + "/?challenger=" + (FB.IsLoggedIn ? GetFBUserId() : "guest") + "&ref=invite&platform=" + JMUtil.GetPlatformTitle()), 
 					"I just completed level " + levelNumber + " in Jewel Mash!", 
 					"Can you beat my score?", 
 					"Come and play Jewel Mash with me.",
@@ -535,8 +537,10 @@ public class SocialManager : MonoBehaviour
 	private IEnumerator LoadProfilePicture(string id)
 	{
 		// Load Profile Picture
+		picturesLoading++;
 		WWW wwwPic = new WWW(JMUtil.GetPictureURL(GraphURL, id, pictureWidth, pictureWidth));
 		yield return wwwPic;
+		picturesLoading--;
 		
 		if (wwwPic.error == null)
 		{
@@ -652,6 +656,12 @@ public class SocialManager : MonoBehaviour
 				{
 					picturesLoaded = false;
 				}
+				// A guest has no picture, and a failed download leaves one missing: with no
+				// download still running there is nothing more to wait for.
+				if(picturesLoading == 0)
+				{
+					picturesLoaded = true;
+				}
 				yield return null;
 			}
 			
@@ -758,8 +768,8 @@ public class SocialManager : MonoBehaviour
 			}
 			
 			Texture2D tex = JMUtil.CalculateTexture(
-				texture.width, 
 				texture.height, 
+				texture.width, 
 				texture.width / 2f, 
 				texture.width / 2f, 
 				texture.height / 2f, 
@@ -824,6 +834,7 @@ public class SocialManager : MonoBehaviour
 		// send request
 		WWW www = new WWW(APIURL, form);
 		yield return www;
+		www.Dispose();
 	}
 
 

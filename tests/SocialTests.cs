@@ -54,6 +54,18 @@ namespace GameTests
 			Assert.Equal(27, kim.Level);
 			Assert.NotNull(kim.PictureRenderer.sprite);
 			Assert.NotNull(SocialManager.current.MyPicture);
+			// A picture that is not square keeps its size and its pixels inside the circle.
+			Texture2D wide = new Texture2D(4, 2);
+			wide.SetPixel(3, 0, Color.white);
+			Texture2D round = SocialManager.current.LoadFacebookSprite(wide, false).texture;
+			Assert.Equal(new[] { 4, 2 }, new[] { round.width, round.height });
+			Assert.Equal(Color.white, round.GetPixel(3, 0));
+			// Pictures that fail to download are not waited for: the friends still come onto the map.
+			Save += "-second-device";
+			ReachLevel(3);
+			SocialManager.current.GraphURL = "http://127.0.0.1:9/";
+			Do("tap Play", "wait 3", "click AddFriends", "wait 3");
+			Assert.Equal(27, Friend("Kim")?.Level);
 		}
 
 		// Job "Facebook": a friend on the map is challenged ("Challenge"), a won level is shared ("FBShare").
