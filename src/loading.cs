@@ -2,15 +2,19 @@ using UnityEngine;
 
 public class Loading : MonoBehaviour {
 
-	private bool IsInit;
+	private static bool IsInit;
 	void Awake()
 	{
 		if (!IsInit) {
+			IsInit = true;
 			DontDestroyOnLoad (this);
 			instance = this;
 			// Starts inactive until Show is called. GameObject.Find skips inactive objects, so
 			// Show and Hide depend on the instance cached here.
 			gameObject.SetActive(false);
+		} else {
+			// A later load of the scene brings another copy; the first one is kept.
+			Destroy(gameObject);
 		}
 	}
 

@@ -78,6 +78,8 @@ namespace GoogleMobileAds.Api
 			loaded = false;
 			Debug.Log("[ad] admob interstitial shown");
 		}
+
+		public void Destroy() { loaded = false; }
 	}
 
 	public class RewardBasedVideoAd

@@ -98,12 +98,14 @@ namespace Elreno.Adrotator {
         }
 
         /// <summary>
-        /// An already loaded ad is kept. Otherwise a new ad object replaces the old one, which
-        /// drops any pending load.
+        /// An already loaded ad is kept. Otherwise a new ad object replaces the old one, which is
+        /// destroyed, dropping any pending load.
         /// </summary>
         public void RequestInterstitial() {
             if (IsInterstitialReady())
                 return;
+            if (interstitial != null)
+                interstitial.Destroy();
             interstitial = new InterstitialAd(AdRotatorAdSettings.Admob_Android_Interstitial_Id);
             interstitial.OnAdLoaded += this.OnInterstitialLoaded;
             interstitial.OnAdFailedToLoad += this.OnInterstitialFailed;

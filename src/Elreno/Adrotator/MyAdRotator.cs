@@ -348,7 +348,7 @@ namespace Elreno.Adrotator {
         public void OnVideoReward(int reward) {
             // This rewards whichever screen is currently active. Several screens can all receive
             // the reward from one video.
-            if (LevelMapManager.current != null && LevelMapUIManager.current.gameObject != null && LevelMapUIManager.current.gameObject.activeInHierarchy)
+            if (LevelMapUIManager.current != null && LevelMapUIManager.current.gameObject != null && LevelMapUIManager.current.gameObject.activeInHierarchy)
                 LevelMapUIManager.current.OnViewAdCompleted();
             if (Inventory.IsActive && Inventory.current != null && Inventory.current.gameObject != null && Inventory.current.gameObject.activeInHierarchy)
                 Inventory.current.OnViewAdCompleted();
