@@ -105,7 +105,6 @@ public class AngryWall: Crate {
 					if (HitSound)
 					{
 						SoundManager.current.PlaySound(HitSound);
-						SoundManager.current.PlaySound(HitSound);
 					}
 					return;
 				}

@@ -49,7 +49,7 @@ public class Bat : Ghost
 		DestroyEffect2.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "Shop";		
 		foreach (Transform child in DestroyEffect2.transform)					
 		{
-			DestroyEffect2.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
+			child.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
 		}
 	}			
 

@@ -100,6 +100,10 @@ public class BlackGhost : Ghost
 			// instead of 7 plus up to 5.5.
 			MoveInterval = 12;
 		}
+		else
+		{
+			MoveInterval = 7;
+		}
 	}
 
 	public void EnableFire(int firelevel)
@@ -447,6 +451,7 @@ public class BlackGhost : Ghost
 			Sythe.GetComponent<Rigidbody2D>().AddTorque(-300.0f);
 			Sythe.GetComponent<Rigidbody2D>().AddForceAtPosition(new Vector2(0,100.0f), new Vector2(transform.position.x, transform.position.y - 1.0f));
 			HasSythe = false;
+			MoveInterval = 7;
 			SytheHand.SetActive(false);
 			// Left visible for five seconds to finish falling, then hidden.
 			yield return new WaitForSeconds(5.0f);

@@ -88,8 +88,11 @@ public class Bomb : MonoBehaviour
 			}
 			i++;
 		}
-		// If the bomb was cleared or play left Play mode during the burn, the coroutine ends
-		// without exploding.
+		// A pause at the end of the burn is waited out as in the burn. If the bomb was cleared,
+		// the coroutine ends without exploding.
+		while(GameManager.current.GameMode != GameManager.GameModes.Play){
+			yield return new WaitForSeconds (0.1f);
+		}
 		if (!jewelRef.IsDestroyed && GameManager.current.GameMode == GameManager.GameModes.Play) {
 			SoundManager.current.PlayBombExplosionSound ();
 			jewelRef.IsDestroyed = true;

@@ -529,7 +529,7 @@ public class GameManager : MonoBehaviour {
 		if(target.IsDestroyed || destination.IsDestroyed){
 			return;
 		}
-		if(target.IsLocked() || destination.IsLocked() && target.AllowMove && destination.AllowMove){
+		if(target.IsLocked() || destination.IsLocked() || !target.AllowMove || !destination.AllowMove){
 			return;
 		}
         

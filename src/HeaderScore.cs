@@ -117,7 +117,7 @@ public class HeaderScore : MonoBehaviour {
 			}
 		} else {
             //Эсли заданы целевые очки - начисляем звездочки за 1 уровень.
-			if(score > GameManager.current.getLevel().TargetScore && displayStars == 0){
+			if(score >= GameManager.current.getLevel().TargetScore && displayStars == 0){
                 displayStars = 1; Stars [0].SetActive (true);
             }
 		}

@@ -72,7 +72,9 @@ public class HintManager : MonoBehaviour
         if (level.LevelNumber == 1) StartCoroutine(ShowHint1());
         // Adds 3 to booster 0 before its tutorial so the player has one to use. Levels 8, 12, 16,
         // 23 and 171 do the same for boosters 1-4, and 171 reuses booster 4. The grant happens
-        // only on runs that reach this line, that is, on the newest unlocked level.
+        // only on runs that reach this line, that is, on the newest unlocked level. GameManager's
+        // "tutorial-shown-" key runs the tutorials up to level 30 once a device; 171's runs every
+        // time, so the same key keeps its grant to the first run.
         if (level.LevelNumber == 3) { ScoreManager.instance().SetBoosterCount(0, 3 + ScoreManager.instance().GetBoosterCount(0)); Header.current.ShowBoosterCounts(); StartCoroutine(ShowHint3()); }
         if (level.LevelNumber == 7) StartCoroutine(ShowHint7());
         if (level.LevelNumber == 8) { ScoreManager.instance().SetBoosterCount(1, 3 + ScoreManager.instance().GetBoosterCount(1)); Header.current.ShowBoosterCounts(); StartCoroutine(ShowHint8()); }
@@ -84,7 +86,7 @@ public class HintManager : MonoBehaviour
         if (level.LevelNumber == 16) { ScoreManager.instance().SetBoosterCount(3, 3 + ScoreManager.instance().GetBoosterCount(3)); Header.current.ShowBoosterCounts(); StartCoroutine(ShowHint16()); }
         if (level.LevelNumber == 20) StartCoroutine(ShowHint20());
         if (level.LevelNumber == 23) { ScoreManager.instance().SetBoosterCount(4, 3 + ScoreManager.instance().GetBoosterCount(4)); Header.current.ShowBoosterCounts(); StartCoroutine(ShowHint23()); }
-        if (level.LevelNumber == 171) { ScoreManager.instance().SetBoosterCount(4, 3 + ScoreManager.instance().GetBoosterCount(4)); Header.current.ShowBoosterCounts(); StartCoroutine(ShowHint171()); }
+        if (level.LevelNumber == 171) { if (PlayerPrefs.GetString("tutorial-shown-171", "no") == "no") { PlayerPrefs.SetString("tutorial-shown-171", "yes"); ScoreManager.instance().SetBoosterCount(4, 3 + ScoreManager.instance().GetBoosterCount(4)); } Header.current.ShowBoosterCounts(); StartCoroutine(ShowHint171()); }
     }
 
     /// <summary>
@@ -1172,6 +1174,7 @@ public class HintManager : MonoBehaviour
         // The block at (3, 3) must be a Crate. Any other type makes this cast throw, and an empty
         // cell makes block.gameObject throw.
         Crate block = (Crate)level.GetBlockAtLocation(3, 3);
+        Vector3 crateSize = block.transform.localScale;
         StartCoroutine("highlight", block.gameObject);
         UnGrayCell(3, 3);
         pirate.SayAha(0);
@@ -1207,6 +1210,8 @@ public class HintManager : MonoBehaviour
 
             yield return new WaitForSeconds(1.0f);
         }
+        StopCoroutine("highlight");
+        if (block) block.transform.localScale = crateSize;
         GrayAll();
 
         HintHandObj.SetActive(false);

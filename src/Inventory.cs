@@ -266,7 +266,7 @@ public class Inventory : MonoBehaviour
 				deductions = cost;
 			}
 			// right side change
-			coinCounter.DeductCoins (2);
+			coinCounter.DeductCoins (diff + 1);
 
 			yield return null; // let it update the visuals in next frame
 		}
@@ -359,7 +359,9 @@ public class Inventory : MonoBehaviour
 		private IEnumerator CloseInventory ()
 		{
 				SoundManager.current.PlayClickSound ();
-				GameManager.current.GameMode = LastMode;
+				if (GameManager.current != null) {
+						GameManager.current.GameMode = LastMode;
+				}
 				// Destroying the object runs OnDisable, which clears current and IsActive.
 				Destroy (gameObject);
 				yield return null;

@@ -352,7 +352,7 @@ public class Jewel : MonoBehaviour
                         velocity = Vector3.zero;
                         StopCoroutine("Bounce");
                         IsBouncing = true;
-                        StartCoroutine(Bounce());
+                        StartCoroutine("Bounce");
                     }
                 }
             }

@@ -149,7 +149,7 @@ public class Level {
 		}
 		if (this.BananaCount > 0)
 			total++;
-		if (this.PuzzleType >= 0 || this.PuzzleType2 >= 0 || this.PuzzleType3 >= 0)
+		if (this.PuzzleType >= 0 || this.PuzzleType2 >= 0 || this.PuzzleType3 >= 0 || this.PuzzleType4 >= 0)
 			total++;
 		if (this.GetSwitchCount() > 0)
 			total++;
@@ -852,12 +852,12 @@ public class Level {
 	
 	
 	/// <summary>
-	/// Each index i swaps with a random earlier index, from 0 to i-1, because the integer
-	/// Random.Range excludes i. A one-element array is returned unchanged.
+	/// Each index i swaps with a random index from 0 to i, itself included, because the integer
+	/// Random.Range excludes its upper bound i+1. A one-element array is returned unchanged.
 	/// </summary>
 	private static Cell[] ShuffleNeighbors(Cell[] neighbors) {
 		for (int i = neighbors.Length - 1; i > 0; i--) {
-			int randomIndex = UnityEngine.Random.Range(0, i);
+			int randomIndex = UnityEngine.Random.Range(0, i + 1);
 			
 			Cell temp = neighbors[i];
 			neighbors[i] = neighbors[randomIndex];

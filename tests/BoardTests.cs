@@ -127,6 +127,21 @@ namespace GameTests
 				}
 		}
 
+		// Job 5: a bomb's fuse burns only in play; a pause in its last half-second holds it, and it goes off once play resumes.
+		[Fact]
+		public void BombGoesOffAfterAPauseAtTheFusesEnd()
+		{
+			ReachLevel(38);
+			PlayLevel(38);
+			Bomb bomb = Array.Find(UnityEngine.Object.FindObjectsOfType<Bomb>(), b => b.gameObject.activeInHierarchy);
+			for (int i = 0; i < 600 && bomb.FuesParts[5].activeSelf; i++) Do("wait 0.1");
+			// The last part burns in ten 0.5 s steps, so 4.6 s on is within the last one; the Inventory pauses the game.
+			Do("wait 4.6", "tap Lightening", "wait 1");
+			Assert.Equal(GameManager.GameModes.Paused, GameManager.current.GameMode);
+			Do("tap CloseInventory", "wait 3");
+			Assert.Equal(GameManager.GameModes.MissionFailed, GameManager.current.GameMode);
+		}
+
 		// Job 5: a teleporter exit pulls the jewel landed at its entry (level 68: entry (1,6) feeds exit (6,4) across the board).
 		[Fact]
 		public void TeleporterExitPullsTheEntrysJewel()

@@ -204,6 +204,31 @@ namespace GameTests
 			Assert.Equal("yes", PlayerPrefs.GetString("tutorial-shown-3"));
 		}
 
+		// The storm tutorial of level 171 grants 3 storms once: starting the level again grants none.
+		[Fact]
+		public void StormTutorialGrantsOnce()
+		{
+			ReachLevel(171);
+			PlayLevel(171);
+			Assert.Equal(3, ScoreManager.instance().GetBoosterCount(4));
+			// The tutorial's two moves, then the level is started again from the pause menu.
+			Do("wait 12", "swipe 7 2 8 2", "wait 8", "swipe 4 0 4 1", "wait 10");
+			Assert.Equal(GameManager.GameModes.Play, GameManager.current.GameMode);
+			Do("tap Pause", "wait 0.5", "tap Retry", "wait 4", "tap Play", "wait 8");
+			Assert.Equal(3, ScoreManager.instance().GetBoosterCount(4));
+		}
+
+		// The Inventory opened where no board is closes with its button.
+		[Fact]
+		public void InventoryClosesWithoutABoard()
+		{
+			Boot();
+			UnityEngine.Object.Instantiate(Resources.Load("Inventory"));
+			Do("wait 1", "tap CloseInventory", "wait 1");
+			Assert.Null(Find<Inventory>());
+			Assert.False(Inventory.IsActive);
+		}
+
 		// From level 96 on, timed levels drop a time-bonus jewel every 10 landed jewels; hitting it, however long it has
 		// been on the board, adds 5 seconds.
 		[Fact]
