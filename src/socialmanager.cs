@@ -137,6 +137,7 @@ public class SocialManager : MonoBehaviour
 		{
 			FB.Init(()=>
 			{
+				IsFacebookInit = true;
 				FB.LogInWithReadPermissions(new List<string>() { "public_profile", "email", "user_friends" }, result =>
 				{
 					if(FB.IsLoggedIn)

@@ -280,7 +280,7 @@ namespace GameStart
 				s.SpinBoardPivot = B.Go("SpinBoardPivot", board, 0, -12); // the spin buttons' board: rises to y -8 in a spin, rests at -12
 				s.Wheel = B.Spr("Wheel", board);
 				s.Prizes = Enumerable.Range(0, 10).Select(i => B.Spr("Prize" + i, s.Wheel)).ToArray();
-				for (int i = 0; i < 10; i++) s.Prizes[i].transform.localRotation = Quaternion.Euler(0, 0, i * 36);
+				for (int i = 0; i < 10; i++) s.Prizes[i].transform.localRotation = Quaternion.Euler(0, 0, -26 - i * 36); // prize i upright when the wheel stops at 36 i + 26
 				CFX_Demo_RotateCamera shine = B.Spr("WheelShine", s.Wheel).AddComponent<CFX_Demo_RotateCamera>();
 				shine.rotationCenter = s.Wheel.transform;
 				shine.speed = 0;
