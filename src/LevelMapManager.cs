@@ -692,7 +692,7 @@ public class LevelMapManager : MonoBehaviour {
 			
 			for(int i=0; i<SocialManager.current.friends.Count; i++)
 			{
-				FacbeookFriend FriendData = SocialManager.current.friends[i];
+				FacebookFriend FriendData = SocialManager.current.friends[i];
 				bool AvatarExists = false;
 				Vector3 position = GetLevelAvatarPosition(FriendData.level, true);
 				

@@ -184,7 +184,7 @@ public class SocialManager : MonoBehaviour
 		
 		MyPicture = null;
 		MyName = string.Empty;
-		friends = new List<FacbeookFriend>();
+		friends = new List<FacebookFriend>();
 		
 		www.Dispose();
 	}
@@ -242,7 +242,7 @@ public class SocialManager : MonoBehaviour
 					// Publish personal level beat story to facebook
 					for(int f = 0; f < friends.Count; f++)
 					{
-						FacbeookFriend fn = friends[f];
+						FacebookFriend fn = friends[f];
 						
 						if(fn.level == LevelFactory.UnlockELevelffect && LevelFactory.UnlockELevelffect > 1)
 						{
@@ -476,7 +476,7 @@ public class SocialManager : MonoBehaviour
 	public string MyName = string.Empty;
 	public string MyGender = string.Empty;
 	public string MyLocale = string.Empty;
-	public List<FacbeookFriend> friends = new List<FacbeookFriend>();
+	public List<FacebookFriend> friends = new List<FacebookFriend>();
 	
 	void OnLoggedIn()
 	{
@@ -503,12 +503,12 @@ public class SocialManager : MonoBehaviour
 					
 					StartCoroutine( LoadProfilePicture(GetFBUserId()) );
 					
-					friends = new List<FacbeookFriend>();
+					friends = new List<FacebookFriend>();
 					List<object> friendsList = JMUtil.DeserializeJSONFriends(result.RawResult);
 					for(int s = 0; s < friendsList.Count; s++)
 					{
 						Dictionary<string, object> entry = (Dictionary<string, object>) friendsList[s];
-						FacbeookFriend friend = new FacbeookFriend();
+						FacebookFriend friend = new FacebookFriend();
 						
 						friend.name = entry["first_name"].ToString();
 						friend.userid = entry["id"].ToString();
@@ -553,7 +553,7 @@ public class SocialManager : MonoBehaviour
 			{
 				for(int i = 0; i < friends.Count; i++)
 				{
-					FacbeookFriend friend = friends[i];
+					FacebookFriend friend = friends[i];
 					
 					if(friend.userid == id)
 					{
@@ -693,7 +693,7 @@ public class SocialManager : MonoBehaviour
 				{
 					for(int f = 0; f < friends.Count; f++)
 					{
-						FacbeookFriend friend = friends[f];
+						FacebookFriend friend = friends[f];
 						
 						if(friend.userid == dataParts[1])
 						{

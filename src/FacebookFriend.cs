@@ -4,7 +4,7 @@ using UnityEngine;
 /// A Facebook friend of the player: name and id from Facebook, level, stars, score and
 /// achievements from the game server, and the profile picture once it is loaded.
 /// </summary>
-public struct FacbeookFriend {
+public struct FacebookFriend {
 	public string name;
 	public string userid;
 	public int level;
