@@ -216,14 +216,14 @@ namespace Elreno.Adrotator {
             // The ad shows once the interval has passed, when none has been shown yet, or when the
             // caller forces it. The timestamp is updated only after a real show.
             if (Time.time - lastInterstitialShown > interstitialsInterval || lastInterstitialShown == 0f || noDelay) {
-                if (ShowInterstitalByName(AdRotatorConfig.current.getNextInterstitialNetwork(""), allowVideo)) {
+                if (ShowInterstitialByName(AdRotatorConfig.current.getNextInterstitialNetwork(""), allowVideo)) {
                     lastInterstitialShown = Time.time;
                     Invoke("RequestInterstitials", 5f);
                 }
             }
         }
 
-        bool ShowInterstitalByName(string networkName, bool allowVideo) {
+        bool ShowInterstitialByName(string networkName, bool allowVideo) {
             if (networkName == "")
                 return false;
             INetwork network = AdRotatorConfig.current.GetNetworkByName(networkName);
@@ -233,7 +233,7 @@ namespace Elreno.Adrotator {
             }
             // Each failure recurses to the next network. The chain stops only when the config
             // returns "", so the config's ordering must end rather than cycle.
-            return ShowInterstitalByName(AdRotatorConfig.current.getNextInterstitialNetwork(networkName), allowVideo);
+            return ShowInterstitialByName(AdRotatorConfig.current.getNextInterstitialNetwork(networkName), allowVideo);
         }
 
         void RequestVideoByNetwork(string networkName) {
