@@ -286,26 +286,26 @@ internal class AdRotatorConfig : MonoBehaviour {
 	private void ParseNewGame(string raw) {
 		string[] split = raw.Split(" "[0]);
 		string newGameIcon = string.Empty;
-		string newGameLabel = string.Empty;
-		string newGameTrack = string.Empty;
-		string newGameScreenshots = string.Empty;
+		string newGameLink = string.Empty;
+		string newGameTitle = string.Empty;
+		string newGameCode = string.Empty;
 		for (int i = 0; i < split.Length; i++) {
 			if (split[i].StartsWith("ngi-")) {
 				newGameIcon = System.Text.Encoding.ASCII.GetString(System.Convert.FromBase64String(split[i].Substring(4)));
 			}
 			if (split[i].StartsWith("ngl-")) {
-				newGameLabel = System.Text.Encoding.ASCII.GetString(System.Convert.FromBase64String(split[i].Substring(4)));
+				newGameLink = System.Text.Encoding.ASCII.GetString(System.Convert.FromBase64String(split[i].Substring(4)));
 			}
 			if (split[i].StartsWith("ngt-")) {
-				newGameTrack = System.Text.Encoding.ASCII.GetString(System.Convert.FromBase64String(split[i].Substring(4)));
+				newGameTitle = System.Text.Encoding.ASCII.GetString(System.Convert.FromBase64String(split[i].Substring(4)));
 			}
 			if (split[i].StartsWith("ngc-")) {
-				newGameScreenshots = System.Text.Encoding.ASCII.GetString(System.Convert.FromBase64String(split[i].Substring(4)));
+				newGameCode = System.Text.Encoding.ASCII.GetString(System.Convert.FromBase64String(split[i].Substring(4)));
 			}
 		}
 		
-		if (newGameIcon != string.Empty && newGameLabel != string.Empty && newGameTrack != string.Empty) {
-			MyAdRotator.current.LoadNewGameData(newGameIcon, newGameLabel, newGameTrack, newGameScreenshots);
+		if (newGameIcon != string.Empty && newGameLink != string.Empty && newGameTitle != string.Empty) {
+			MyAdRotator.current.LoadNewGameData(newGameIcon, newGameLink, newGameTitle, newGameCode);
 		}
 	}
 
@@ -444,9 +444,9 @@ internal class AdRotatorConfig : MonoBehaviour {
 		for (int i = 0; i < split.Length; i++) {
 			if (split[i].StartsWith(flag)) {
 				
-				string[] split2 = split[i].Split("-"[0]);
-				for (int j = 0; j < split2.Length; j++) {
-					string nextNetwork = getNetworkByCode(split2[j]);
+				string[] codes = split[i].Split("-"[0]);
+				for (int j = 0; j < codes.Length; j++) {
+					string nextNetwork = getNetworkByCode(codes[j]);
 					if (flag == "fcfg-" && IsInterstitialNetworkEnabled(nextNetwork) == false) {
 						nextNetwork = string.Empty;	
 					}
