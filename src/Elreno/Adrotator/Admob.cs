@@ -218,9 +218,9 @@ namespace Elreno.Adrotator {
         }
 
         public void OnVideoReward(object sender, Reward args) {
-            // The fixed value 3 is passed regardless of args. The receiving OnVideoReward ignores
+            // The fixed RewardPerVideo is passed regardless of args. The receiving OnVideoReward ignores
             // its parameter.
-            MyAdRotator.current.OnVideoReward(3);
+            MyAdRotator.current.OnVideoReward(AdRotatorAdSettings.RewardPerVideo);
         }
 
     }
