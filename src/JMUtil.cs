@@ -58,10 +58,10 @@ public class JMUtil
 					AndroidJavaObject infoObject = AdvertisingIdClientClass.CallStatic<AndroidJavaObject>("getAdvertisingIdInfo", currentActivityObject);
 					if (infoObject != null)
 					{
-						string gib = infoObject.Call<string>("getId");
-						if (gib != null)
+						string id = infoObject.Call<string>("getId");
+						if (id != null)
 						{
-							advertisingId = gib;
+							advertisingId = id;
 						}
 					}
 				}
@@ -81,12 +81,12 @@ public class JMUtil
 		return SystemInfo.operatingSystem;
 	}
 
-	public static string GenerateUniqueId(int lenght)
+	public static string GenerateUniqueId(int length)
 	{
 		string source = "0123456789abcdefghijklmnopqrstuvwxABCDEFGHIJKLMNOPQRSTUVWXYZ";
 		string generated = "";
 
-		for (int i = 0; i < lenght; i++)
+		for (int i = 0; i < length; i++)
 		{
 			// The upper bound of the int Random.Range is exclusive, so every index lies within the
 			// string.
@@ -212,8 +212,8 @@ public class JMUtil
 			try
 			{
 				byte[] ba = Convert.FromBase64String(encrypted);
-				string prom = ByteToString(ba);
-				string[] chunks = prom.Split(" "[0]);
+				string decoded = ByteToString(ba);
+				string[] chunks = decoded.Split(" "[0]);
 
 				if (chunks.Length == 3)
 				{
