@@ -203,16 +203,16 @@ public class SocialManager : MonoBehaviour
 	{
 		if( IsLoggedIn() )
 		{
-			bool publishTime = false;
+			bool canPublish = false;
 			foreach(string p in AccessToken.CurrentAccessToken.Permissions)
 			{
 				if(p == "publish_actions")
 				{
-					publishTime = true;
+					canPublish = true;
 				}
 			}
 			
-			if(publishTime)
+			if(canPublish)
 			{
 				bool didStory = false;
 				
@@ -714,11 +714,11 @@ public class SocialManager : MonoBehaviour
 				string[] dataParts = dataElements [i].ToString ().Split ('-');
 				if (dataParts.Length == 2) 
 				{
-					string prgz = JMUtil.Base64Decode (dataParts [1]);
-					if (prgz != string.Empty) 
+					string progress = JMUtil.Base64Decode (dataParts [1]);
+					if (progress != string.Empty) 
 					{
 						int lastLev = ScoreManager.instance().GetLastUnlockedLevel();
-						ScoreManager.instance().RestoreProgress(prgz);
+						ScoreManager.instance().RestoreProgress(progress);
 						if(ScoreManager.instance().GetLastUnlockedLevel() > (lastLev + 10))
 						{
 							SessionManager.current.ResetSpinTimer();
