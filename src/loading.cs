@@ -50,9 +50,9 @@ public class Loading : MonoBehaviour {
 		if (instance == null)
 		{
 			// Fallback lookup by object name.
-			GameObject obj = GameObject.Find("Loading");
-			if (obj) {
-				instance = obj.GetComponent (typeof (Loading)) as Loading;
+			GameObject loadingObject = GameObject.Find("Loading");
+			if (loadingObject) {
+				instance = loadingObject.GetComponent (typeof (Loading)) as Loading;
 			}
 		}
 		return instance;
