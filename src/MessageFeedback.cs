@@ -41,9 +41,9 @@ public class MessageFeedback : MonoBehaviour
 		// gives 2.
 		myTransform.localScale = new Vector3(levelSize/11f, levelSize/11f, 1);
 		
-		float num = gameCamera.ViewportToWorldPoint(new Vector3(0,0.55f,0)).y;
-		num = num - levelSize/9f;
-		myTransform.position = new Vector3(gameCamera.transform.position.x, num, 0);
+		float yPosition = gameCamera.ViewportToWorldPoint(new Vector3(0,0.55f,0)).y;
+		yPosition = yPosition - levelSize/9f;
+		myTransform.position = new Vector3(gameCamera.transform.position.x, yPosition, 0);
 	}
 	
 	public void ShowMessage(int level)

@@ -44,9 +44,9 @@ public class PauseMenu : MonoBehaviour
 		// Scaled from the larger board side; a 19-wide board gives scale 2.
 		this.transform.localScale = new Vector3(levelSize/9.5f, levelSize/9.5f, 1);
 		
-		float num = gameCamera.ViewportToWorldPoint(new Vector3(0,0.6f,0)).y;
-		num = num - levelSize/9f;
-		this.transform.position = new Vector3(gameCamera.transform.position.x, num, 0);
+		float yPosition = gameCamera.ViewportToWorldPoint(new Vector3(0,0.6f,0)).y;
+		yPosition = yPosition - levelSize/9f;
+		this.transform.position = new Vector3(gameCamera.transform.position.x, yPosition, 0);
 	}
 	
 	void Update()
