@@ -22,11 +22,11 @@ public class HintHand : MonoBehaviour
         
 	}
 
-    public void ShowTap(Vector2 localtion)
+    public void ShowTap(Vector2 location)
     {
         anim.SetTrigger("tap");
         // Casting to Vector3 sets z to 0.
-        MyTransform.position = (Vector3)localtion;
+        MyTransform.position = (Vector3)location;
         // A tap always uses an upright, unflipped hand sprite.
         HandSprite.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 218));
         HandSprite.transform.localScale = new Vector3(1, 1, 1);

@@ -52,7 +52,7 @@ public class HintManager : MonoBehaviour
         captain.transform.parent = HintMessagesObj.transform;
         captain.transform.localPosition = new Vector3(-3.12f, 0.2f, 0);
         captain.transform.localScale = new Vector3(0.8f, 0.8f, 1f);
-        pirate = captain.GetComponent<Captain>(); ;
+        pirate = captain.GetComponent<Captain>();
 
 
         // With no level there is nothing to point at, so the object is removed before any overlay
@@ -871,7 +871,7 @@ public class HintManager : MonoBehaviour
         // Sizes are saved before pulsing so they can be restored after the pulses are stopped
         // early.
         Vector3 bananaSize = level.GetJewel(1, 3).gameObject.transform.localScale;
-        Vector3 headerBannanaSize = HeaderBanana.transform.localScale;
+        Vector3 headerBananaSize = HeaderBanana.transform.localScale;
         StartCoroutine("highlight", level.GetJewel(1, 3).gameObject);
         StartCoroutine("highlight", HeaderBanana);
         UnGrayCell(1, 3);
@@ -884,7 +884,7 @@ public class HintManager : MonoBehaviour
         // because they were started with the string form. A pulse stopped midway leaves its object
         // enlarged, so the sizes saved beforehand are restored next.
         StopCoroutine("highlight");
-        HeaderBanana.transform.localScale = headerBannanaSize;
+        HeaderBanana.transform.localScale = headerBananaSize;
         level.GetJewel(1, 3).gameObject.transform.localScale = bananaSize;
         SoundManager.current.PlayBoardMoveSound();
         while (HintMessagesObj.transform.position.y < GetYPosition(0.7f))
