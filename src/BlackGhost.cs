@@ -251,7 +251,7 @@ public class BlackGhost : Ghost
 			// next hit.
 			for(int index = 1; index < 2; index++)
 			{
-				GameObject effect = (GameObject)Instantiate(GhostHitEffect, SecondHits[index].transform.position, Quaternion.identity);
+				GameObject effect = Instantiate(GhostHitEffect, SecondHits[index].transform.position, Quaternion.identity);
 				effect.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
 				foreach (Transform child in effect.transform)													
 				{
@@ -273,7 +273,7 @@ public class BlackGhost : Ghost
 		else if (HitPoints == 2)																
 		{
 			FirstHits[0].gameObject.SetActive(true);								
-			GameObject effect = (GameObject)Instantiate(GhostHitEffect, FirstHits[0].transform.position, Quaternion.identity);
+			GameObject effect = Instantiate(GhostHitEffect, FirstHits[0].transform.position, Quaternion.identity);
 
 			effect.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
 			foreach (Transform child in effect.transform)													
@@ -286,7 +286,7 @@ public class BlackGhost : Ghost
 			// Runs once, for index 0 only: the piece left after the first hit.
 			for(int index = 0; index < 1; index++)
 			{
-				effect = (GameObject)Instantiate(GhostHitEffect, SecondHits[index].transform.position, Quaternion.identity);
+				effect = Instantiate(GhostHitEffect, SecondHits[index].transform.position, Quaternion.identity);
 				effect.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
 				foreach (Transform child in effect.transform)
 				{
@@ -416,7 +416,7 @@ public class BlackGhost : Ghost
 			Explosion.transform.parent = null;
 			Explosion.SetActive(true);	
 
-			GameObject effect = (GameObject)Instantiate(ExplosionEffectPrefab, transform.position, Quaternion.identity);
+			GameObject effect = Instantiate(ExplosionEffectPrefab, transform.position, Quaternion.identity);
 			effect.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
 
 			foreach (Transform child in effect.transform)													

@@ -97,7 +97,7 @@ public class Bomb : MonoBehaviour
 			SoundManager.current.PlayBombExplosionSound ();
 			jewelRef.IsDestroyed = true;
 			GameManager.current.GameMode = GameManager.GameModes.MissionFailed;
-			GameObject ExplosionEffect = (GameObject)Instantiate (ExplosionEffectPrefab, transform.position, Quaternion.identity);
+			GameObject ExplosionEffect = Instantiate (ExplosionEffectPrefab, transform.position, Quaternion.identity);
 			ExplosionEffect.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
 			foreach (Transform child in ExplosionEffect.transform) {
   				child.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";

@@ -32,7 +32,7 @@ public class Crate : MonoBehaviour, Block {
 	}
 
 	public void AddChain() {
-		GameObject prefab = (GameObject)Instantiate(ChainPrefab, transform.position, Quaternion.identity);
+		GameObject prefab = Instantiate(ChainPrefab, transform.position, Quaternion.identity);
 		prefab.transform.parent = transform;
 		Child = prefab;
 		prefab.tag = tag;
@@ -45,7 +45,7 @@ public class Crate : MonoBehaviour, Block {
 	}
 
 	public void AddChainLock() {
-		GameObject prefab = (GameObject)Instantiate(ChainLockPrefab, transform.position, Quaternion.identity);
+		GameObject prefab = Instantiate(ChainLockPrefab, transform.position, Quaternion.identity);
 		prefab.transform.parent = transform;
 		Child = prefab;
 		prefab.tag = tag;

@@ -52,7 +52,7 @@ public class LevelEndWindow : MonoBehaviour
 
         // The captain is created once per component and parented to the board, so it moves with
         // the board on every drop and lift.
-        GameObject captainObj = (GameObject)Object.Instantiate(CaptainPrefab);
+        GameObject captainObj = Object.Instantiate(CaptainPrefab);
         captainObj.transform.parent = BoardObject.transform;
         captainObj.transform.localPosition = new Vector3(0.05f, 2.98f, 0);
         captainObj.transform.localScale = new Vector3(0.8f, 0.8f, 1f);
@@ -216,7 +216,7 @@ public class LevelEndWindow : MonoBehaviour
         int nextOffer = Offers.GetNextSpecialOffer();
         if (nextOffer >= 0)
         {
-            GameObject offersObj = Instantiate(Resources.Load("Offers") as GameObject) as GameObject;
+            GameObject offersObj = Instantiate(Resources.Load("Offers") as GameObject);
             Offers offers = offersObj.GetComponent<Offers>();
             offers.ShowOffer(nextOffer);
             dialogueShown = true;
@@ -345,7 +345,7 @@ public class LevelEndWindow : MonoBehaviour
             int nextOffer = Offers.GetNextSpecialOffer();
             if (nextOffer >= 0)
             {
-                GameObject offersObj = Instantiate(Resources.Load("Offers") as GameObject) as GameObject;
+                GameObject offersObj = Instantiate(Resources.Load("Offers") as GameObject);
                 Offers offers = offersObj.GetComponent<Offers>();
                 offers.ShowOffer(nextOffer);
                 dialogueShown = true;
@@ -359,7 +359,7 @@ public class LevelEndWindow : MonoBehaviour
             int nextOffer = Offers.GetNextSocialWindow();
             if (nextOffer >= 0)
             {
-                GameObject offersObj = Instantiate(Resources.Load("Offers") as GameObject) as GameObject;
+                GameObject offersObj = Instantiate(Resources.Load("Offers") as GameObject);
                 Offers offers = offersObj.GetComponent<Offers>();
                 offers.ShowOffer(nextOffer);
                 dialogueShown = true;

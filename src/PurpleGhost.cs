@@ -86,7 +86,7 @@ public class PurpleGhost : BlackGhost {
 				FirstHits [i].gameObject.SetActive (true);
 			}
 			for (int i = 0; i < 2; i++) {
-				GameObject GhostHit = Instantiate (GhostHitEffect, SecondHits [i + 4].transform.position, Quaternion.identity) as GameObject;
+				GameObject GhostHit = Instantiate (GhostHitEffect, SecondHits [i + 4].transform.position, Quaternion.identity);
 				GhostHit.GetComponent<ParticleSystem> ().GetComponent<Renderer> ().sortingLayerName = "GameHeader";
 				foreach (Transform child in GhostHit.transform) {
 					if (child.GetComponent<ParticleSystem> () != null) {
@@ -107,7 +107,7 @@ public class PurpleGhost : BlackGhost {
 				SecondHits [i].SetActive (true);
 			}
 			for (int i = 0; i < 2; i++) {
-				GameObject GhostHit = Instantiate (GhostHitEffect, SecondHits [i + 4].transform.position, Quaternion.identity) as GameObject;
+				GameObject GhostHit = Instantiate (GhostHitEffect, SecondHits [i + 4].transform.position, Quaternion.identity);
 				GhostHit.GetComponent<ParticleSystem> ().GetComponent<Renderer> ().sortingLayerName = "GameHeader";
 				foreach (Transform child in GhostHit.transform) {
 					if (child.GetComponent<ParticleSystem> () != null) {

@@ -78,7 +78,7 @@ public class Puzzle : MonoBehaviour, Block {
 			if (index == 4 || index == 7)
 				return;
 		}
-		GameObject prefab = (GameObject)Instantiate(ChainPrefab, transform.position, Quaternion.identity);
+		GameObject prefab = Instantiate(ChainPrefab, transform.position, Quaternion.identity);
 		prefab.transform.parent = transform;
 		Child = prefab;
 		prefab.tag = tag;
@@ -93,7 +93,7 @@ public class Puzzle : MonoBehaviour, Block {
 			if (index == 4 || index == 7)
 				return;
 		}
-		GameObject prefab = (GameObject)Instantiate(ChainLockPrefab, transform.position, Quaternion.identity);
+		GameObject prefab = Instantiate(ChainLockPrefab, transform.position, Quaternion.identity);
 		prefab.transform.parent = transform;
 		Child = prefab;
 		prefab.tag = tag;
@@ -149,7 +149,7 @@ public class Puzzle : MonoBehaviour, Block {
 			}
 			if (Replacement == "Switch") {
 				if ((index == 4 && SwitchPrefab!=null) || Scrambled.Length == 1) {
-					GameObject go = (GameObject)Instantiate(SwitchPrefab, new Vector3(column, row, 0), Quaternion.identity);
+					GameObject go = Instantiate(SwitchPrefab, new Vector3(column, row, 0), Quaternion.identity);
 					TorchSwitch Switch = go.GetComponent<TorchSwitch>();
 					Switch.SetLocation(column, row);
 					if (Scrambled.Length == 1)

@@ -308,7 +308,7 @@ public class Spider : Ghost
 			}
 			bodySpriteRenderer.sprite = DamagedBody;
 			
-			GameObject eff = (GameObject)Instantiate(FirstHitEffectPrefab, transform.position, Quaternion.identity);
+			GameObject eff = Instantiate(FirstHitEffectPrefab, transform.position, Quaternion.identity);
 			eff.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
 			
 			foreach (Transform seff in eff.transform)
@@ -336,7 +336,7 @@ public class Spider : Ghost
 			// Detached so the pieces outlive the spider's own Destroy.
 			Explosion.transform.parent = null;
 			Explosion.SetActive(true);
-			GameObject EffObj = (GameObject)Instantiate(ExplosionEffectPrefab, transform.position, Quaternion.identity);
+			GameObject EffObj = Instantiate(ExplosionEffectPrefab, transform.position, Quaternion.identity);
 			EffObj.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
 			
 			foreach (Transform eff in EffObj.transform)
