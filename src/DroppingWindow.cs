@@ -74,7 +74,7 @@ public class DroppingWindow : MonoBehaviour
         {
             // Going up, gravity is scaled by cellCount/3; falling, it is scaled by cellCount/4.
             // Bigger boards therefore move faster.
-            velocity += gravity * Time.deltaTime * (cellCount / (float)3f);
+            velocity += gravity * Time.deltaTime * (cellCount / 3f);
             velocity = Vector3.ClampMagnitude (velocity, maxVelocity);
             if (myTransform.localPosition.y < hideYPosition)
                 myTransform.localPosition -= velocity * Time.deltaTime;
@@ -94,7 +94,7 @@ public class DroppingWindow : MonoBehaviour
                 // On the first touch the window is thrown back up at cellCount/1.5 (6 for 9 cells)
                 // and lifted just above the landing height. This is so the next frame counts as
                 // still falling rather than landed.
-                velocity = new Vector3 (0f, (float)cellCount / (float)1.5f, 0);
+                velocity = new Vector3 (0f, (float)cellCount / 1.5f, 0);
                 isBouncedUp = true;
                 myTransform.position = new Vector3 (myTransform.position.x, windowYPosition + 0.01f, 0f);
                 // The sideways push makes the board's Rigidbody2D swing; this needs a Rigidbody2D
