@@ -26,11 +26,9 @@ public class HeaderScore : MonoBehaviour {
         {
             for (int i = 0; i < 50; i++)
             {
-                Sprite spr = new Sprite();
                 // Crops a growing strip from the same texture: i=0 is 30 px wide and i=49 is about
                 // 304 px. The pivot is bottom-left, so the bar grows to the right.
-                spr = Sprite.Create(TargetScoreSprite.texture, new Rect(32f, 166f, i * 280 / 50f + 30, 93f), new Vector2(0, 0), 100f);
-                targetScores[i] = spr;
+                targetScores[i] = Sprite.Create(TargetScoreSprite.texture, new Rect(32f, 166f, i * 280 / 50f + 30, 93f), new Vector2(0, 0), 100f);
             }
         }
 
