@@ -78,13 +78,13 @@ public class HeaderTimer : MonoBehaviour
             time = 0;
         }
         // The 599 cap keeps minutes to one digit (0-9), so numbers needs ten sprites. For example,
-        // 125.7 gives f=2 and s=5, which shows 2:05.
+        // 125.7 gives minutes=2 and seconds=5, which shows 2:05.
         time = Mathf.Clamp(time,0,599);
-        int f = Mathf.FloorToInt(time / 60);
-        int s = Mathf.FloorToInt(time - (f * 60));
+        int minutes = Mathf.FloorToInt(time / 60);
+        int seconds = Mathf.FloorToInt(time - (minutes * 60));
 
-        minuteSprite.sprite = numbers[f];
-        secondsSprite1.sprite = numbers[Mathf.FloorToInt(s / 10)];
-        secondsSprite2.sprite = numbers[Mathf.FloorToInt(s % 10)];
+        minuteSprite.sprite = numbers[minutes];
+        secondsSprite1.sprite = numbers[Mathf.FloorToInt(seconds / 10)];
+        secondsSprite2.sprite = numbers[Mathf.FloorToInt(seconds % 10)];
     }
 }
