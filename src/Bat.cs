@@ -22,7 +22,6 @@ public class Bat : Ghost
 	 protected bool isDestroyed = false;										
 	 protected float LastHitTime = 0;
 	 protected bool isMoving = false;											
-	 private static Dictionary<string, int> xy;
     public AudioClip[] HitSounds;											
 	public GameObject BatBomb;												
 	public SpriteRenderer BatBombSpriteRenderer;							
