@@ -51,7 +51,7 @@ public class LevelMapManager : MonoBehaviour {
 	/// Copied from LevelFactory in Start; a positive value is the stage just finished, whose star
 	/// and unlock animation should play on this visit.
 	/// </summary>
-	int UnlockELevelffect = -1;
+	int unlockEffectLevel = -1;
 	
 	public GameObject SkipButton;
 	/// <summary>
@@ -102,12 +102,12 @@ public class LevelMapManager : MonoBehaviour {
 			if(lvl) levels[lvl.LevelNumber] = lvl;
 		}
 		
-		UnlockELevelffect = LevelFactory.UnlockELevelffect;
+		unlockEffectLevel = LevelFactory.UnlockELevelffect;
 		lastLevel = ScoreManager.instance().GetLastUnlockedLevel();
 		
 		// The stage being animated wins over saved progress so the camera and markers stop there;
 		// the next stage is then revealed by ShowLevelComplete.
-		if(UnlockELevelffect>0) lastLevel = UnlockELevelffect;
+		if(unlockEffectLevel>0) lastLevel = unlockEffectLevel;
 		
 		// Clamp to this chapter's range (1–150, 151–350) so the camera never targets a stage from
 		// the other chapter, e.g. progress 200 in chapter 1 centres on 150.
@@ -124,7 +124,7 @@ public class LevelMapManager : MonoBehaviour {
 			{
 				if(i<=lastLevel)
 				{
-					if(i==UnlockELevelffect)
+					if(i==unlockEffectLevel)
 					{
 						// Shown empty because ShowLevelComplete adds the stars one by one
 						// afterwards.
@@ -198,27 +198,27 @@ public class LevelMapManager : MonoBehaviour {
 			
 			// Stages that trigger a story dialogue skip avatar creation here; SkipStoryIntro
 			// creates them once the dialogue ends, so avatars do not appear under it.
-			if(UnlockELevelffect==16 || ScoreManager.instance().GetLastUnlockedLevel()==17)
+			if(unlockEffectLevel==16 || ScoreManager.instance().GetLastUnlockedLevel()==17)
 			{
 				if(MapPirates[0]) weHaveToCreateManAvatars = false;
 			}
 			
-			if(UnlockELevelffect==37)
+			if(unlockEffectLevel==37)
 			{
 				if(MapPirates[1]) weHaveToCreateManAvatars = false;
 			}
 			
-			if(UnlockELevelffect==47 || ScoreManager.instance().GetLastUnlockedLevel()==48)
+			if(unlockEffectLevel==47 || ScoreManager.instance().GetLastUnlockedLevel()==48)
 			{
 				if(MapPirates[2]) weHaveToCreateManAvatars = false;
 			}
 			
-			if(UnlockELevelffect==48)
+			if(unlockEffectLevel==48)
 			{
 				if(MapPirates[1]) weHaveToCreateManAvatars = false;
 			}
 			
-			if(UnlockELevelffect==77 || ScoreManager.instance().GetLastUnlockedLevel()==78)
+			if(unlockEffectLevel==77 || ScoreManager.instance().GetLastUnlockedLevel()==78)
 			{
 				if(MapPirates[3]) weHaveToCreateManAvatars = false;
 			}
@@ -230,7 +230,7 @@ public class LevelMapManager : MonoBehaviour {
 				MapPirates[0].SetActive(false);
 			}
 			
-			if(ScoreManager.instance().GetLastUnlockedLevel()>=49 && UnlockELevelffect!=48 && MapPirates[1] != null)
+			if(ScoreManager.instance().GetLastUnlockedLevel()>=49 && unlockEffectLevel!=48 && MapPirates[1] != null)
 			{
 				MapPirates[1].SetActive(false);
 			}
@@ -287,12 +287,12 @@ public class LevelMapManager : MonoBehaviour {
 				BatChests[1].SetActive(false);
 			}
 			
-			if(UnlockELevelffect==177)
+			if(unlockEffectLevel==177)
 			{
 				if(MapPirates[0]) weHaveToCreateManAvatars = false;
 			}
 			
-			if(UnlockELevelffect==264)
+			if(unlockEffectLevel==264)
 			{
 				weHaveToCreateManAvatars = false;
 			}
@@ -306,17 +306,17 @@ public class LevelMapManager : MonoBehaviour {
 				MapPirates[0].SetActive(false);
 			}
 			
-			if(UnlockELevelffect==273)
+			if(unlockEffectLevel==273)
 			{
 				if(MapPirates[1]) weHaveToCreateManAvatars = false;
 			}
 			
-			if(UnlockELevelffect==299)
+			if(unlockEffectLevel==299)
 			{
 				if(MapPirates[2]) weHaveToCreateManAvatars = false;
 			}
 			
-			if(UnlockELevelffect==300)
+			if(unlockEffectLevel==300)
 			{
 				if(MapPirates[2]){
 					weHaveToCreateManAvatars = false;
@@ -324,7 +324,7 @@ public class LevelMapManager : MonoBehaviour {
 				}
 			}
 			
-			if(ScoreManager.instance().GetLastUnlockedLevel()>300 && UnlockELevelffect!=300)
+			if(ScoreManager.instance().GetLastUnlockedLevel()>300 && unlockEffectLevel!=300)
 			{
 				if(MapPirates[2] != null)
 				{
@@ -357,7 +357,7 @@ public class LevelMapManager : MonoBehaviour {
 		}
 		if(Chapter==1)
 		{
-			if(UnlockELevelffect==16 || ScoreManager.instance().GetLastUnlockedLevel()==17)
+			if(unlockEffectLevel==16 || ScoreManager.instance().GetLastUnlockedLevel()==17)
 			{
 				if(MapPirates[0])
 				{
@@ -365,7 +365,7 @@ public class LevelMapManager : MonoBehaviour {
 				}
 			}
 			
-			if(UnlockELevelffect==47 || ScoreManager.instance().GetLastUnlockedLevel()==48)
+			if(unlockEffectLevel==47 || ScoreManager.instance().GetLastUnlockedLevel()==48)
 			{
 				if(MapPirates[2])
 				{
@@ -373,7 +373,7 @@ public class LevelMapManager : MonoBehaviour {
 				}
 			}
 			
-			if(UnlockELevelffect==77 || ScoreManager.instance().GetLastUnlockedLevel()==78)
+			if(unlockEffectLevel==77 || ScoreManager.instance().GetLastUnlockedLevel()==78)
 			{
 				if(MapPirates[3])
 				{
