@@ -28,7 +28,7 @@ public class LevelMapLevel : MonoBehaviour
 	/// <summary>
 	/// starNumber is 1-based; only stars 1 to 3 play the unlock effect at that star's position.
 	/// </summary>
-	public void ShowStartUnlock(int starNumber)
+	public void ShowStarUnlock(int starNumber)
 	{
 		starNumber--;
 		if(starNumber >= 0 && starNumber < 3)

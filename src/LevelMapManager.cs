@@ -874,7 +874,7 @@ public class LevelMapManager : MonoBehaviour {
 			// Stars appear one by one, with a pause after each of the first two.
 			for(int i=1; i<=starCount; i++)
 			{
-				levels[levelNumber].ShowStartUnlock(i);
+				levels[levelNumber].ShowStarUnlock(i);
 				SoundManager.current.PlayStarSound();
 				if(i<3)
 				{
