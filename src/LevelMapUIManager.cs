@@ -187,11 +187,11 @@ public class LevelMapUIManager : MonoBehaviour
         GetComponent<LevelMapMove>().enabled = false;
 
         //move coin up
-        RectTransform cointRect = CoinsCounter.GetComponent<RectTransform>();
-        Vector2 coinRectDefPos = cointRect.anchoredPosition;
+        RectTransform coinRect = CoinsCounter.GetComponent<RectTransform>();
+        Vector2 coinRectDefPos = coinRect.anchoredPosition;
         // Moves the coin counter to a fixed spot for the spin screen; the old position is restored
         // at the end.
-        cointRect.anchoredPosition = new Vector2(300, -50);
+        coinRect.anchoredPosition = new Vector2(300, -50);
 
         //zoom out
         float originalZoom = Camera.main.orthographicSize;
@@ -245,7 +245,7 @@ public class LevelMapUIManager : MonoBehaviour
             NativeAdLevelMap.current.NewGameObject.SetActive(true);
         }
 
-        cointRect.anchoredPosition = coinRectDefPos;
+        coinRect.anchoredPosition = coinRectDefPos;
 
         yield return null;
     }
