@@ -58,21 +58,21 @@ public class LoadingBoard : MonoBehaviour
         }
         if (clicked)
         {
-            Collider2D findme = Physics2D.OverlapPoint(new Vector2(mousePosition.x, mousePosition.y));
-            if (findme != null)
+            Collider2D hit = Physics2D.OverlapPoint(new Vector2(mousePosition.x, mousePosition.y));
+            if (hit != null)
             {
-                if (findme.gameObject.name == "CloseLoadingBoard")
+                if (hit.gameObject.name == "CloseLoadingBoard")
                 {
                     allowClick = false;
                     if (EnableSounds) { SoundManager.current.PlayClickSound(); }
                     FadeOut();
                 }
-                if (findme.gameObject.name == "PlayOnButton")
+                if (hit.gameObject.name == "PlayOnButton")
                 {
                     allowClick = false;
                     StartCoroutine(AddExtraMoves());
                 }
-                if (findme.gameObject.name == "VideoAd")
+                if (hit.gameObject.name == "VideoAd")
                 {
                     allowClick = false;
                     StartCoroutine(PlayVideoAd());
