@@ -427,7 +427,7 @@ public class LevelMapManager : MonoBehaviour {
 		myAvatar.SetIsFriend(false);
 		myAvatar.SetName(string.Empty);
 		myAvatar.SetLayerOrder(500);
-		pirateInstance = (GameObject)Instantiate(PiratePrefabs[0]);
+		pirateInstance = Instantiate(PiratePrefabs[0]);
 		pirateInstance.transform.parent = avatar.transform;
 		pirateInstance.transform.localPosition = new Vector3(0.06f, 0f, 0f);
 		pirateInstance.transform.localScale = new Vector3(0.6f, 0.6f, 1f);
@@ -513,7 +513,7 @@ public class LevelMapManager : MonoBehaviour {
 		SkipButton.SetActive(true);
 		GetComponent<LevelMapMove>().enabled = false;
 		// Parented to the camera so the dialogue stays on screen while the map scrolls.
-		DialogueObj = Instantiate(Resources.Load("LevelMap/Dialogue") as GameObject) as GameObject;
+		DialogueObj = Instantiate(Resources.Load("LevelMap/Dialogue") as GameObject);
 		DialogueObj.transform.parent = GameCamera.transform;
 		DialogueObj.transform.localPosition = new Vector3(0f,0f,1f);
 		Dialogue dialogue = DialogueObj.GetComponent<Dialogue>();
@@ -669,7 +669,7 @@ public class LevelMapManager : MonoBehaviour {
 				}
 			}
 			
-			GameObject avatar = (GameObject)Instantiate(AvatarPrefab, myPosition, Quaternion.identity);
+			GameObject avatar = Instantiate(AvatarPrefab, myPosition, Quaternion.identity);
 			myAvatar = avatar.GetComponent<MapAvatar>();
 			myAvatar.SetIsFriend(false);
 			myAvatar.SetName(string.Empty);
@@ -684,7 +684,7 @@ public class LevelMapManager : MonoBehaviour {
 			}
 			else 
 			{
-				pirateInstance = (GameObject)Instantiate(PiratePrefabs[0]);
+				pirateInstance = Instantiate(PiratePrefabs[0]);
 				pirateInstance.transform.parent = avatar.transform;
 				pirateInstance.transform.localPosition = new Vector3(0.06f, 0f, 0f);
 				pirateInstance.transform.localScale = new Vector3(0.6f, 0.6f, 1f);
@@ -717,7 +717,7 @@ public class LevelMapManager : MonoBehaviour {
 					// Friends on stage 1 or in the other chapter get no avatar.
 					if( (Chapter == 1 && FriendData.level>1 && FriendData.level<=150) || (Chapter == 2 && FriendData.level>=151 && FriendData.level<=350) ) 
 					{
-						GameObject friendavatar = (GameObject)Instantiate(AvatarPrefab, position, Quaternion.identity);
+						GameObject friendavatar = Instantiate(AvatarPrefab, position, Quaternion.identity);
 						MapAvatar friendAvatar = friendavatar.GetComponent<MapAvatar>();
 						friendAvatar.PictureRenderer.sprite = FriendData.picture;
 						friendAvatar.SetName(FriendData.name);
@@ -832,7 +832,7 @@ public class LevelMapManager : MonoBehaviour {
 		}
 		else
 		{
-			GameObject LoadingObject = Instantiate(Resources.Load("LoadingBoard") as GameObject) as GameObject;
+			GameObject LoadingObject = Instantiate(Resources.Load("LoadingBoard") as GameObject);
 			LoadingObject.transform.parent = Camera.main.transform;
 			LoadingObject.transform.localPosition = new Vector3(0f, 0f, 10f);
 			// The board is sized for an orthographic size of 8, e.g. size 10 gives scale 1.25.

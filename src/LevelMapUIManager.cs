@@ -120,7 +120,7 @@ public class LevelMapUIManager : MonoBehaviour
         }
 
         GameObject ShopPrefab = (GameObject)Resources.Load("Shop");
-        GameObject shopInstanceObject = (GameObject)GameObject.Instantiate(ShopPrefab);
+        GameObject shopInstanceObject = GameObject.Instantiate(ShopPrefab);
         // The drop distance and gravity scale with orthographic size so the window moves at the
         // same screen speed at any zoom.
         shopInstanceObject.GetComponent<DroppingWindow>().HideYPositionMargin = 20;
@@ -202,7 +202,7 @@ public class LevelMapUIManager : MonoBehaviour
         }
 
         GameObject spinPrefab = (GameObject)Resources.Load("DailySpin");
-        GameObject spinInstanceObject = (GameObject)GameObject.Instantiate(spinPrefab);
+        GameObject spinInstanceObject = GameObject.Instantiate(spinPrefab);
         spinInstanceObject.GetComponent<DroppingWindow>().HideYPositionMargin = 14;
         spinInstanceObject.GetComponent<DroppingWindow>().CalculateHideMargin();
         spinInstanceObject.GetComponent<DroppingWindow>().gravity = new Vector3(0, -Camera.main.orthographicSize * 3, 0);

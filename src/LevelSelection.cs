@@ -33,15 +33,15 @@ public class LevelSelection : MonoBehaviour
 		{
 				// Expects two AudioSources on this object: the click sound first, then the
 				// board-drop sound.
-				clickSound = GetComponents<AudioSource> () [0] as AudioSource;
-				DropBoardSound = GetComponents<AudioSource> () [1] as AudioSource;
+				clickSound = GetComponents<AudioSource> () [0];
+				DropBoardSound = GetComponents<AudioSource> () [1];
 				clickSound.volume = SoundManager.current.SoundVolume / 100f;
 				DropBoardSound.volume = SoundManager.current.SoundVolume / 100f;
 
 				// A fixed pool of 20 items is reused for every page. SetPage only changes their
 				// contents and visibility.
 				for (int i = 0; i < 20; i++) {
-						GameObject newLevel = (GameObject)Instantiate (LevelPrefab);
+						GameObject newLevel = Instantiate (LevelPrefab);
 						newLevel.transform.parent = MapRef.transform;
 						levels.Add (newLevel.GetComponent<LevelItem> ());
 						newLevel.SetActive (false);

@@ -29,7 +29,7 @@ public class Offers : MonoBehaviour
 	
 	void Start()
 	{
-		GameObject captainInstance = (GameObject) Instantiate(CaptainPrefab);
+		GameObject captainInstance = Instantiate(CaptainPrefab);
 		captainInstance.transform.parent = gameObject.transform;
 		captainInstance.transform.localPosition = new Vector3(-2.94f, 2.72f, 0);
 		captainInstance.transform.localScale = new Vector3(1, 1, 1);
