@@ -1032,7 +1032,7 @@ public class LevelMapManager : MonoBehaviour {
 			
 			SoundManager.current.PlayItemRevealSound(2);
 			yield return new WaitForSeconds(0.6f);
-			ChestOpenEffect.transform.position = GhostChests[0].transform.transform.position;
+			ChestOpenEffect.transform.position = GhostChests[0].transform.position;
 			ChestOpenEffect.SetActive(true);
 			yield return new WaitForSeconds(0.2f);
 			GhostChests[0].SetActive(false);
@@ -1076,7 +1076,7 @@ public class LevelMapManager : MonoBehaviour {
 			
 			SoundManager.current.PlayItemRevealSound(2);
 			yield return new WaitForSeconds(0.6f);
-			ChestOpenEffect.transform.position = SpiderChests[0].transform.transform.position;
+			ChestOpenEffect.transform.position = SpiderChests[0].transform.position;
 			ChestOpenEffect.SetActive(true);
 			yield return new WaitForSeconds(0.2f);
 			SpiderChests[0].SetActive(false);
@@ -1120,7 +1120,7 @@ public class LevelMapManager : MonoBehaviour {
 			
 			SoundManager.current.PlayItemRevealSound(2);
 			yield return new WaitForSeconds(0.6f);
-			ChestOpenEffect.transform.position = BatChests[0].transform.transform.position;
+			ChestOpenEffect.transform.position = BatChests[0].transform.position;
 			ChestOpenEffect.SetActive(true);
 			yield return new WaitForSeconds(0.2f);
 			BatChests[0].SetActive(false);
@@ -1185,7 +1185,7 @@ public class LevelMapManager : MonoBehaviour {
 			yield return new WaitForSeconds(0.3f);
 			SoundManager.current.PlayItemRevealSound(1);
 			yield return new WaitForSeconds(0.5f);
-			ChestOpenEffect.transform.position = Lever[0].transform.transform.position;
+			ChestOpenEffect.transform.position = Lever[0].transform.position;
 			ChestOpenEffect.SetActive(true);
 			yield return new WaitForSeconds(0.6f);
 			SoundManager.current.PlayPuzzleTurnSound();
@@ -1211,7 +1211,7 @@ public class LevelMapManager : MonoBehaviour {
 			yield return new WaitForSeconds(0.6f);
 			SoundManager.current.PlayItemRevealSound(2);
 			yield return new WaitForSeconds(0.5f);
-			ChestOpenEffect.transform.position = LavaGate.transform.transform.position;
+			ChestOpenEffect.transform.position = LavaGate.transform.position;
 			ChestOpenEffect.SetActive(true);
 			yield return new WaitForSeconds(0.4f);
 			LavaGate.SetActive(false);
