@@ -30,7 +30,7 @@ public class Button : MonoBehaviour {
 		
 			// frameNo wraps every 60 units and is divided by 20, so the sine argument runs 0 to 3,
 			// about half a wave, and snaps back to 0 at the wrap.
-			float currentScaleAmount = Mathf.Sin(frameNo % (60  ) / (20  ));
+			float currentScaleAmount = Mathf.Sin(frameNo % 60 / 20);
 		
 			transform.localScale = new Vector3(defaultSize.x + currentScaleAmount / PulseScale, defaultSize.y + currentScaleAmount / PulseScale, defaultSize.z);
 		}
