@@ -198,7 +198,7 @@ public class LoadingBoard : MonoBehaviour
 
         // The video button replaces give-up only on board 9, and only when a video is already
         // loaded.
-        if (board == 9 && GameManager.current.AllowExtraMoveVideo && MyAdRotator.current != null && MyAdRotator.current != null && MyAdRotator.current.gameObject != null)
+        if (board == 9 && GameManager.current.AllowExtraMoveVideo && MyAdRotator.current != null && MyAdRotator.current.gameObject != null)
         {
             if (MyAdRotator.current.IsVideoLoaded())
             {
