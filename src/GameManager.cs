@@ -74,7 +74,7 @@ public class GameManager : MonoBehaviour {
 	/// Set by SlideOut, OnTimeUp, OnMissionFailed and the out-of-moves flow. When the slide ends,
 	/// Update shows the level-end window.
 	/// </summary>
-	private bool shoudSlideOut = false;
+	private bool shouldSlideOut = false;
 	[SerializeField]
 	private Vector3 slideGravity = new Vector3(9.8f,0,0);
 	private Vector3 slideVelocity = Vector3.zero;
@@ -239,7 +239,7 @@ public class GameManager : MonoBehaviour {
 	}
 	public void SlideOut(){
 		slideVelocity = new Vector3(-4f,0,0);
-		shoudSlideOut = true;
+		shouldSlideOut = true;
 	}
 	/// <summary>
 	/// Runs the camera slides, detects win or loss in Play, refills the board, reads the swipe, and
@@ -263,7 +263,7 @@ public class GameManager : MonoBehaviour {
 				shouldSlideIn = false;
 			}
 		}
-		if(shoudSlideOut){
+		if(shouldSlideOut){
 			int max = level.Columns;
 			if(level.Rows > max) max = level.Rows;
 			slideVelocity += slideGravity*Time.deltaTime*(max/2f);
@@ -272,7 +272,7 @@ public class GameManager : MonoBehaviour {
 				Vector3 calc = GameCamera.transform.position+slideVelocity*Time.deltaTime;
 				GameCamera.transform.position = calc;
 			}else{
-				shoudSlideOut = false;
+				shouldSlideOut = false;
 				if(GameMode == GameModes.TimeUp || GameMode == GameModes.MissionFailed || GameMode == GameModes.OutOfMoves ||
 				   GameMode == GameModes.LevelCleared){
 					levelMusic.Stop();
@@ -500,7 +500,7 @@ public class GameManager : MonoBehaviour {
 		yield return new WaitForSeconds(0.5f);
 		gameHeader.SlideOut();
 		SlideOut();
-		while(shoudSlideOut) yield return null;
+		while(shouldSlideOut) yield return null;
 		AllowMove = false;
 
         yield return null;
@@ -1824,7 +1824,7 @@ public class GameManager : MonoBehaviour {
 	public void OnTimeUp(){
 		GameMode = GameModes.TimeUp;
 		gameHeader.SlideOut();
-		shoudSlideOut = true;
+		shouldSlideOut = true;
 	}
 	/// <summary>
 	/// Pause first so Update stops checking for failure while the extra-moves offer is up.
@@ -1861,7 +1861,7 @@ public class GameManager : MonoBehaviour {
 		if(GameMode != GameModes.Play ){
 			GameMode = GameModes.OutOfMoves;
 			gameHeader.SlideOut();
-			shoudSlideOut = true;
+			shouldSlideOut = true;
 		}
         yield return null;
 	}
@@ -1872,7 +1872,7 @@ public class GameManager : MonoBehaviour {
 		if(GameMode != GameModes.MissionFailed || force){
 			GameMode = GameModes.MissionFailed;
 			gameHeader.SlideOut();
-			shoudSlideOut = true;
+			shouldSlideOut = true;
 		}
 	}
 	public void OnPuzzleResolve(){
