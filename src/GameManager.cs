@@ -101,8 +101,8 @@ public class GameManager : MonoBehaviour {
 
 	void Awake(){
 		current = this;
-		// -1 is Unity's SleepTimeout.NeverSleep, so the screen does not dim during play.
-		Screen.sleepTimeout = -1;
+		// The screen does not dim during play.
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		gameHeader = GameHeaderObj.GetComponent<Header>();
 
 	}

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Camera (orthographic), Screen, SystemInfo, Application, Debug and RuntimePlatform.
+// Stand-in for Unity's Camera (orthographic), Screen, SleepTimeout, SystemInfo, Application, Debug and RuntimePlatform.
 
 namespace UnityEngine
 {
@@ -47,7 +47,13 @@ namespace UnityEngine
 	{
 		public static int width { get { return EngineHost.ScreenWidth; } }
 		public static int height { get { return EngineHost.ScreenHeight; } }
-		public static int sleepTimeout { get; set; } = -2;
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+	}
+
+	public sealed class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
 	}
 
 	public static class SystemInfo
