@@ -265,12 +265,12 @@ public class Jewel : MonoBehaviour
             // down is empty. The while loop runs at most once because of the break.
             if (level.getLevelMapItemAtLocation(column, row - 1) == -2)
             {
-                int num = row - 2;
-                while (num >= 0)
+                int rowBelowGap = row - 2;
+                while (rowBelowGap >= 0)
                 {
-                    if (GameManager.current.getLevel().IsCellEmpty(column, num))
+                    if (GameManager.current.getLevel().IsCellEmpty(column, rowBelowGap))
                     {
-                        coordination.row = num;
+                        coordination.row = rowBelowGap;
                         return coordination;
                     }
                     break;
@@ -364,31 +364,31 @@ public class Jewel : MonoBehaviour
                 // never overshoots its row within a frame.
                 velocity += gravity * Time.deltaTime;
                 velocity = Vector3.ClampMagnitude(velocity, maxVelocity);
-                Vector3 vector = MyTransform.position + velocity * Time.deltaTime;
-                if (vector.y < row)
+                Vector3 nextPosition = MyTransform.position + velocity * Time.deltaTime;
+                if (nextPosition.y < row)
                 {
-                    vector.y = row;
+                    nextPosition.y = row;
                 }
                 // A diagonal slide moves x by the vertical speed, so the sideways motion keeps
                 // pace with the drop. velocity.y is negative, so subtracting it moves right and
                 // adding it moves left. x is clamped to the target column.
-                if (vector.x < column)
+                if (nextPosition.x < column)
                 {
-                    vector.x -= velocity.y * Time.deltaTime;
-                    if (vector.x > column)
+                    nextPosition.x -= velocity.y * Time.deltaTime;
+                    if (nextPosition.x > column)
                     {
-                        vector.x = column;
+                        nextPosition.x = column;
                     }
                 }
-                if (vector.x > column)
+                if (nextPosition.x > column)
                 {
-                    vector.x += velocity.y * Time.deltaTime;
-                    if (vector.x < column)
+                    nextPosition.x += velocity.y * Time.deltaTime;
+                    if (nextPosition.x < column)
                     {
-                        vector.x = column;
+                        nextPosition.x = column;
                     }
                 }
-                MyTransform.position = vector;
+                MyTransform.position = nextPosition;
             }
         }
     }
