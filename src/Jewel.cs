@@ -587,7 +587,7 @@ public class Jewel : MonoBehaviour
             float scaleStep = 0.15f;
             // Scale pulse for i = 0..7: sin(pi*i/10)/3 rises from 0 to about 0.32 at i = 5 and
             // falls to about 0.27 at i = 7 before the scale is reset to 1.
-            float sinStep = Mathf.Sin(3.14159274f * (float)i / 10f) / 3f;
+            float sinStep = Mathf.Sin(Mathf.PI * (float)i / 10f) / 3f;
             powerObject.transform.localScale = new Vector3(powerObject.transform.localScale.x + scaleStep, powerObject.transform.localScale.y + scaleStep, 1f);
             MyTransform.localScale = new Vector3(1f + sinStep, 1f + sinStep, 1f);
             yield return new WaitForSeconds(0.01f);
@@ -1167,7 +1167,7 @@ public class Jewel : MonoBehaviour
             Vector3 targetStep = Vector3.Lerp(endPos, startPos, (float)k / swipeSpeed);
             selfStep.z = 0f;
             targetStep.z = 1f;
-            float scaleStep = Mathf.Sin(3.14159274f * (float)k / swipeSpeed) / 3f;
+            float scaleStep = Mathf.Sin(Mathf.PI * (float)k / swipeSpeed) / 3f;
             if (noMatch || (float)k > swipeSpeed / 2f)
             {
                 MyTransform.localScale = new Vector3((defaultSize.x + scaleStep), (defaultSize.y + scaleStep), defaultSize.z);
