@@ -1162,8 +1162,7 @@ public class Jewel : MonoBehaviour
         int k = 0;
         while (k < swipeSpeed)
         {
-            Vector3 t = Vector3.Lerp(startPos, endPos, (float)k / swipeSpeed);
-            Vector3 selfStep = t;
+            Vector3 selfStep = Vector3.Lerp(startPos, endPos, (float)k / swipeSpeed);
             Vector3 targetStep = Vector3.Lerp(endPos, startPos, (float)k / swipeSpeed);
             selfStep.z = 0f;
             targetStep.z = 1f;
