@@ -619,8 +619,8 @@ public class Level {
 		this.torches.Add(torch);
 	}
 
-	public void AddTorchSwitch(TorchSwitch torchSWitch) {
-		this.torchSwitches.Add(torchSWitch);
+	public void AddTorchSwitch(TorchSwitch torchSwitch) {
+		this.torchSwitches.Add(torchSwitch);
 	}
 
 	/// <summary>
@@ -925,7 +925,7 @@ public class Level {
 					
 					// This replaces matches, so an orb with no usable neighbour is dropped. The
 					// normal pattern check then runs for it.
-					matches = getdPossibeMoves(jewel);
+					matches = getPossibleMoves(jewel);
 					if (matches.length > 0) {
 						
 						return matches;
@@ -973,7 +973,7 @@ public class Level {
 	/// Finds one swap for this jewel that would make a match, or returns length 0. Power-up pairs
 	/// are checked first. Then sixteen patterns are tried in order, and the first hit wins.
 	/// </summary>
-	public Match getdPossibeMoves(Jewel jewel) {
+	public Match getPossibleMoves(Jewel jewel) {
 		Match match = new Match();
 		match.jewels = new Jewel[10];
 		match.length = 0;
@@ -1207,7 +1207,7 @@ public class Level {
 			
 			for (int j = this.Columns-1; j >= 0; j--) {
 				
-				bool isMatcable = false;
+				bool isMatchable = false;
 				
 				
 				Jewel jewel = PoolManager.current.GetJewelAtCoordination(j, i);
@@ -1216,10 +1216,10 @@ public class Level {
 				    && !jewel.IsFruit
 				    )  {
 					
-					isMatcable = true;
+					isMatchable = true;
 				}
 				
-				if (isMatcable) {
+				if (isMatchable) {
 					
 					// An empty startColor means no run is open yet, so the first matchable jewel
 					// opens one.
@@ -1296,19 +1296,19 @@ public class Level {
 			for (int i = 0; i < this.Rows; i++) {
 				
 				
-				bool isMatcable = false;
+				bool isMatchable = false;
 				Jewel jewel = PoolManager.current.GetJewelAtCoordination(j, i);
 				
 				if (jewel != null && jewel.color != "orb" && ! jewel.IsDestroyed
 				    && !jewel.IsFruit
 				    )  {
 					
-					isMatcable = true;
+					isMatchable = true;
 				}
 				
 				
 				
-				if (isMatcable) {
+				if (isMatchable) {
 					
 					if (startColor == string.Empty) {
 						startColor = jewel.color;
