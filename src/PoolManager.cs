@@ -477,7 +477,7 @@ public class PoolManager : MonoBehaviour
                 explosionType = i;
             }
 		}
-		int yeni =0;
+		int emptySlot =0;
 		// Slots fill from 0 upward, so the first empty slot ends the search and becomes the place
 		// for a new effect.
 		for(int i=0;i<silverExplosions.GetLength(1);i++){
@@ -486,14 +486,14 @@ public class PoolManager : MonoBehaviour
 					return silverExplosions[explosionType, i];
 				}
 			}else{
-				yeni = i;
+				emptySlot = i;
 				break;
 			}
 		}
 		// if no effect, create one;
 		GameObject effect = (GameObject)Object.Instantiate (SilverExplosionsPrefabs[explosionType]);
 		effect.SetActive(false);
-		silverExplosions[explosionType,yeni] = effect;
+		silverExplosions[explosionType,emptySlot] = effect;
 		return effect;
 	}
 	
