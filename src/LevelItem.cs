@@ -131,15 +131,15 @@ public class LevelItem : MonoBehaviour
 		}
 		else if(level < 1000)
 		{
-			int num = Mathf.FloorToInt(level/100);
+			int hundreds = Mathf.FloorToInt(level/100);
 			
 			digits[0].gameObject.SetActive(true);
 			digits[0].gameObject.transform.localPosition = new Vector2(0.01f, 0);
-			digits[0].sprite = AllNumbers[num];
+			digits[0].sprite = AllNumbers[hundreds];
 			
 			// Leaves the last two digits, e.g. 347 becomes 47, which supply the tens and units
 			// sprites.
-			level = level - (num * 100);
+			level = level - (hundreds * 100);
 			
 			digits[1].gameObject.SetActive(true);
 			digits[1].gameObject.transform.localPosition = new Vector2(0.48f, 0);
