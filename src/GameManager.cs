@@ -133,8 +133,8 @@ public class GameManager : MonoBehaviour {
 		// Integer division groups levels in blocks of 15 that alternate between the two tracks.
 		// Levels 1-15 give (0%2)+1 = 1, levels 16-30 give (1%2)+1 = 2, and levels 31-45 give 1
 		// again.
-		int rand = Mathf.FloorToInt(Mathf.FloorToInt((LevelFactory.CurrentLevel - 1) / 15) % 2) + 1;
-		this.levelMusic.clip = Resources.Load("Music/GamePlay" + (rand)) as AudioClip;
+		int track = Mathf.FloorToInt(Mathf.FloorToInt((LevelFactory.CurrentLevel - 1) / 15) % 2) + 1;
+		this.levelMusic.clip = Resources.Load("Music/GamePlay" + (track)) as AudioClip;
 		this.levelMusic.volume = SoundManager.current.MusicVolume / 100f;
 		if(SoundManager.current.MusicVolume > 0){
 			this.levelMusic.Play();
@@ -279,9 +279,9 @@ public class GameManager : MonoBehaviour {
 					// Guards against a second window if the slide-out flag is raised again while
 					// one is open.
 					if(FindObjectOfType<LevelEndWindow>() == null){
-						GameObject ObjectiveScreen = Instantiate(Resources.Load("LevelEndWindow")as GameObject);
-						ObjectiveScreen.transform.parent = GameCamera.transform;
-						ObjectiveScreen.SetActive(true);
+						GameObject levelEndScreen = Instantiate(Resources.Load("LevelEndWindow")as GameObject);
+						levelEndScreen.transform.parent = GameCamera.transform;
+						levelEndScreen.SetActive(true);
 					}
 				}
 			}
@@ -1977,8 +1977,8 @@ public class GameManager : MonoBehaviour {
 		if(inventoryInstanceObject){
 			return;
 		}
-		GameObject shopPrefab = (GameObject)Resources.Load("Inventory");
-		inventoryInstanceObject = Instantiate(shopPrefab);
+		GameObject inventoryPrefab = (GameObject)Resources.Load("Inventory");
+		inventoryInstanceObject = Instantiate(inventoryPrefab);
 		inventoryInstanceObject.transform.parent = GameCamera.transform;
 		inventoryInstanceObject.transform.localPosition = new Vector3(0,inventoryInstanceObject.transform.localPosition.y,inventoryInstanceObject.transform.localPosition.z);
 		Inventory inventoryObject = inventoryInstanceObject.GetComponent<Inventory>();
