@@ -256,11 +256,11 @@ public class LevelEndWindow : MonoBehaviour
     /// </summary>
     IEnumerator CountScore()
     {
-        // UnlockELevelffect is set only when the newest unlocked level is replayed. Otherwise it
+        // UnlockLevelEffect is set only when the newest unlocked level is replayed. Otherwise it
         // keeps its earlier value, and every dialog check below reads it.
         if (GameManager.current.getLevel().LevelNumber == ScoreManager.instance().GetLastUnlockedLevel())
         {
-            LevelFactory.UnlockELevelffect = GameManager.current.getLevel().LevelNumber;
+            LevelFactory.UnlockLevelEffect = GameManager.current.getLevel().LevelNumber;
         }
 
         // The clamp matches the six score digits. Any score below Score2Star still earns one star.
@@ -314,8 +314,8 @@ public class LevelEndWindow : MonoBehaviour
         {
             // Example: the rating dialog comes up at levels 10, 40, 80 and so on, and only while
             // the game is not yet rated.
-            if (LevelFactory.UnlockELevelffect == 10 ||
-               (LevelFactory.UnlockELevelffect > 1 && LevelFactory.UnlockELevelffect % 40 == 0))
+            if (LevelFactory.UnlockLevelEffect == 10 ||
+               (LevelFactory.UnlockLevelEffect > 1 && LevelFactory.UnlockLevelEffect % 40 == 0))
             {
                 dialogueShown = true;
                 yield return new WaitForSeconds(0.5f);
@@ -327,7 +327,7 @@ public class LevelEndWindow : MonoBehaviour
 
         if (!dialogueShown &&
             !SocialManager.current.IsLoginRewarded() &&
-            LevelFactory.UnlockELevelffect % 23 == 0 &&
+            LevelFactory.UnlockLevelEffect % 23 == 0 &&
             LevelFactory.CurrentLevel > 30)
         {
             dialogueShown = true;
@@ -340,7 +340,7 @@ public class LevelEndWindow : MonoBehaviour
 
         // Special offers come only after level 10 and only if no earlier dialog was shown. Social
         // windows then come on multiples of 16.
-        if (!dialogueShown && LevelFactory.UnlockELevelffect > 10)
+        if (!dialogueShown && LevelFactory.UnlockLevelEffect > 10)
         {
             int nextOffer = Offers.GetNextSpecialOffer();
             if (nextOffer >= 0)
@@ -354,7 +354,7 @@ public class LevelEndWindow : MonoBehaviour
             }
         }
 
-        if (!dialogueShown && LevelFactory.UnlockELevelffect > 1 && LevelFactory.UnlockELevelffect % 16 == 0)
+        if (!dialogueShown && LevelFactory.UnlockLevelEffect > 1 && LevelFactory.UnlockLevelEffect % 16 == 0)
         {
             int nextOffer = Offers.GetNextSocialWindow();
             if (nextOffer >= 0)

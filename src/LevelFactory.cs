@@ -27,7 +27,7 @@ public partial class LevelFactory
         }
     }
 
-	public static int UnlockELevelffect = -1;
+	public static int UnlockLevelEffect = -1;
 	/// <summary>
 	/// Levels are numbered from 1.
 	/// </summary>

@@ -102,7 +102,7 @@ public class LevelMapManager : MonoBehaviour {
 			if(lvl) levels[lvl.LevelNumber] = lvl;
 		}
 		
-		unlockEffectLevel = LevelFactory.UnlockELevelffect;
+		unlockEffectLevel = LevelFactory.UnlockLevelEffect;
 		lastLevel = ScoreManager.instance().GetLastUnlockedLevel();
 		
 		// The stage being animated wins over saved progress so the camera and markers stop there;
@@ -250,7 +250,7 @@ public class LevelMapManager : MonoBehaviour {
 		{
 			
 			//Chests
-			if(ScoreManager.instance().GetLastUnlockedLevel()>210 && LevelFactory.UnlockELevelffect!=210)
+			if(ScoreManager.instance().GetLastUnlockedLevel()>210 && LevelFactory.UnlockLevelEffect!=210)
 			{
 				GhostChests[0].SetActive(false);
 				GhostChests[1].SetActive(true);
@@ -262,7 +262,7 @@ public class LevelMapManager : MonoBehaviour {
 				GhostChests[1].SetActive(false);
 			}
 			
-			if(ScoreManager.instance().GetLastUnlockedLevel()>230 && LevelFactory.UnlockELevelffect!=230)
+			if(ScoreManager.instance().GetLastUnlockedLevel()>230 && LevelFactory.UnlockLevelEffect!=230)
 			{
 				SpiderChests[0].SetActive(false);
 				SpiderChests[1].SetActive(true);
@@ -274,7 +274,7 @@ public class LevelMapManager : MonoBehaviour {
 				SpiderChests[1].SetActive(false);
 			}
 			
-			if(ScoreManager.instance().GetLastUnlockedLevel()>250 && LevelFactory.UnlockELevelffect!=250)
+			if(ScoreManager.instance().GetLastUnlockedLevel()>250 && LevelFactory.UnlockLevelEffect!=250)
 			{
 				BatChests[0].SetActive(false);
 				BatChests[1].SetActive(true);
@@ -301,7 +301,7 @@ public class LevelMapManager : MonoBehaviour {
 			
 			// Not hidden on the visit that animates stage 250, so it is still on screen during the
 			// gate-opening dialogue.
-			if(ScoreManager.instance().GetLastUnlockedLevel()>=251 && LevelFactory.UnlockELevelffect!=250 && MapPirates[0] != null)
+			if(ScoreManager.instance().GetLastUnlockedLevel()>=251 && LevelFactory.UnlockLevelEffect!=250 && MapPirates[0] != null)
 			{
 				MapPirates[0].SetActive(false);
 			}
@@ -349,9 +349,9 @@ public class LevelMapManager : MonoBehaviour {
 		
 		// Cleared so the animation plays only once; a later return to the map reads the saved
 		// stars instead.
-		if(LevelFactory.UnlockELevelffect > 0 && LevelFactory.UnlockELevelffect==lastLevel)
+		if(LevelFactory.UnlockLevelEffect > 0 && LevelFactory.UnlockLevelEffect==lastLevel)
 		{
-			LevelFactory.UnlockELevelffect = -1;
+			LevelFactory.UnlockLevelEffect = -1;
 			DemoMode = true;
 			StartCoroutine(ShowLevelComplete(lastLevel, ScoreManager.instance().GetLevelStars(lastLevel)));
 		}

@@ -219,7 +219,7 @@ public class SocialManager : MonoBehaviour
 				// Publish level star story to facebook
 				for(int b = 0; b < BoosterUnlockLevels.Length; b++)
 				{
-					if(levelNumber == BoosterUnlockLevels[b] && LevelFactory.UnlockELevelffect == levelNumber)
+					if(levelNumber == BoosterUnlockLevels[b] && LevelFactory.UnlockLevelEffect == levelNumber)
 					{
 						didStory = true;
 				
@@ -244,7 +244,7 @@ public class SocialManager : MonoBehaviour
 					{
 						FacebookFriend fn = friends[f];
 						
-						if(fn.level == LevelFactory.UnlockELevelffect && LevelFactory.UnlockELevelffect > 1)
+						if(fn.level == LevelFactory.UnlockLevelEffect && LevelFactory.UnlockLevelEffect > 1)
 						{
 							string linkRef = "levelbeat-story";
 							
@@ -266,7 +266,7 @@ public class SocialManager : MonoBehaviour
 				}
 				
 				// Publish level complete story to facebook
-				if(LevelFactory.UnlockELevelffect > 1 && !didStory)
+				if(LevelFactory.UnlockLevelEffect > 1 && !didStory)
 				{
 					// don't post anymore to often !
 					if( LastStoryPublishTime == 0f || LastStoryPublishTime < Time.time - 600f )
@@ -290,7 +290,7 @@ public class SocialManager : MonoBehaviour
 				
 				// publish score on leaderboard
 				Dictionary<string,string>scoreData = new Dictionary<string, string>();
-		        scoreData["score"] = LevelFactory.UnlockELevelffect.ToString();
+		        scoreData["score"] = LevelFactory.UnlockLevelEffect.ToString();
 				
 		        FB.API("/me/scores", HttpMethod.POST, delegate(IGraphResult scoreResult) {
 					if (!String.IsNullOrEmpty(scoreResult.Error)) {

@@ -36,7 +36,7 @@ namespace GameTests
 			ReachLevel(n);
 			PlayLevel(n);
 			ScoreManager.instance().OnLevelCompleted(n, stars, 1000);
-			LevelFactory.UnlockELevelffect = n;
+			LevelFactory.UnlockLevelEffect = n;
 			return Do("key escape", "wait 1", "tap Back", "wait 2");
 		}
 
