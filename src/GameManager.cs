@@ -956,7 +956,7 @@ public class GameManager : MonoBehaviour {
 							if(itemCode > 85){
 								torchName = "InfernoTorch";
 							}
-							GameObject block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/"+torchName), new Vector3(i,j,0), Quaternion.identity);
+							GameObject block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/"+torchName), new Vector3(i,j,0), Quaternion.identity);
 							Torch torch = block.GetComponent<Torch>();
 							torch.Code = itemCode;
 							torch.SetLocation(i,j);
@@ -964,7 +964,7 @@ public class GameManager : MonoBehaviour {
 							level.SetBlockLocation(torch,i,j);
 							level.AddTorch(torch);
 						}else{
-							GameObject block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/Switch"), new Vector3(i,j,0), Quaternion.identity);
+							GameObject block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/Switch"), new Vector3(i,j,0), Quaternion.identity);
 							TorchSwitch torchSwitch = block.GetComponent<TorchSwitch>();
 							torchSwitch.SetLocation(i,j);
 							torchSwitch.Code = itemCode;
@@ -996,7 +996,7 @@ public class GameManager : MonoBehaviour {
 						}
 					}
 					if(itemCode >= 90 && itemCode < 100 ){
-						GameObject block = (GameObject)Instantiate(ResourceManager.current.LoadPuzzle(level.PuzzleType), new Vector3(i,j,1), Quaternion.identity);
+						GameObject block = Instantiate(ResourceManager.current.LoadPuzzle(level.PuzzleType), new Vector3(i,j,1), Quaternion.identity);
 						Puzzle puzzle = block.GetComponent<Puzzle>();
 						puzzle.SetLocation(i,j);
 						// The puzzle piece index is the code's offset within its tens block, so
@@ -1024,7 +1024,7 @@ public class GameManager : MonoBehaviour {
 						itemCode = 1;
 					}
 					if(itemCode >= 190 && itemCode < 200 ){
-						GameObject block = (GameObject)Instantiate(ResourceManager.current.LoadPuzzle(level.PuzzleType2), new Vector3(i,j,1), Quaternion.identity);
+						GameObject block = Instantiate(ResourceManager.current.LoadPuzzle(level.PuzzleType2), new Vector3(i,j,1), Quaternion.identity);
 						Puzzle puzzle = block.GetComponent<Puzzle>();
 						puzzle.SetLocation(i,j);
 						puzzle.SetIndex(itemCode - 190);
@@ -1038,7 +1038,7 @@ public class GameManager : MonoBehaviour {
 						level.SetBlockLocation(puzzle,i,j);
 					}
 					if(itemCode >= 290 && itemCode < 300 ){
-						GameObject block = (GameObject)Instantiate(ResourceManager.current.LoadPuzzle(level.PuzzleType3), new Vector3(i,j,1), Quaternion.identity);
+						GameObject block = Instantiate(ResourceManager.current.LoadPuzzle(level.PuzzleType3), new Vector3(i,j,1), Quaternion.identity);
 						Puzzle puzzle = block.GetComponent<Puzzle>();
 						puzzle.SetLocation(i,j);
 						puzzle.SetIndex(itemCode - 290);
@@ -1052,7 +1052,7 @@ public class GameManager : MonoBehaviour {
 						level.SetBlockLocation(puzzle,i,j);
 					}
 					if(itemCode >= 390 && itemCode < 400 ){
-						GameObject block = (GameObject)Instantiate(ResourceManager.current.LoadPuzzle(level.PuzzleType4), new Vector3(i,j,1), Quaternion.identity);
+						GameObject block = Instantiate(ResourceManager.current.LoadPuzzle(level.PuzzleType4), new Vector3(i,j,1), Quaternion.identity);
 						Puzzle puzzle = block.GetComponent<Puzzle>();
 						puzzle.SetLocation(i,j);
 						puzzle.SetIndex(itemCode - 390);
@@ -1241,14 +1241,14 @@ public class GameManager : MonoBehaviour {
 	public void AddItem(string name,int column,int row){
 		switch (name) {
 			case "Crate":
-				GameObject block = (GameObject)Instantiate(CratePrefabs[0], new Vector3(column, row, 1), Quaternion.identity);
+				GameObject block = Instantiate(CratePrefabs[0], new Vector3(column, row, 1), Quaternion.identity);
 				Crate boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				level.SetBlockLocation(boxCrate, column, row);
 				level.setLevelMapCodeAtLocation(20, column, row);
 			break;
 			case "CrateChain":
-				block = (GameObject)Instantiate(CratePrefabs[0], new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(CratePrefabs[0], new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				boxCrate.AddChain();
@@ -1256,7 +1256,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(20, column, row);
 			break;
 			case "CrateChainLock":
-				block = (GameObject)Instantiate(CratePrefabs[0], new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(CratePrefabs[0], new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				boxCrate.AddChainLock();
@@ -1264,7 +1264,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(20, column, row);
 			break;
 			case "ColorCrate":
-				block = (GameObject)Instantiate(CratePrefabs[1], new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(CratePrefabs[1], new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				ColorCrate colorCrate = block.GetComponent<ColorCrate>();
@@ -1273,7 +1273,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(25, column, row);
 			break;
 			case "BlueColorCrate":
-				block = (GameObject)Instantiate(CratePrefabs[1], new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(CratePrefabs[1], new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				colorCrate = block.GetComponent<ColorCrate>();
@@ -1282,7 +1282,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(25, column, row);
 			break;
 			case "ColorCrateLock":
-				block = (GameObject)Instantiate(CratePrefabs[1], new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(CratePrefabs[1], new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				colorCrate = block.GetComponent<ColorCrate>();
@@ -1292,7 +1292,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(25, column, row);
 			break;
 			case "ColorCrateChainLock":
-				block = (GameObject)Instantiate(CratePrefabs[1], new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(CratePrefabs[1], new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				colorCrate = block.GetComponent<ColorCrate>();
@@ -1302,13 +1302,13 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(25, column, row);
 			break;
 			case "Chain":
-				block = (GameObject)Instantiate(ChainPrefabs[0], new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ChainPrefabs[0], new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				level.SetBlockLocation(boxCrate, column, row);
 			break;
 			case "ChainLock":
-				block = (GameObject)Instantiate(ChainPrefabs[1], new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ChainPrefabs[1], new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				level.SetBlockLocation(boxCrate, column, row);
@@ -1366,7 +1366,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(33, column, row);
 			break;
 			case "SoftRock1":
-				block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/SoftRock"), new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/SoftRock"), new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				level.SetBlockLocation(boxCrate, column, row);
@@ -1376,14 +1376,14 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(40, column, row);
 			break;
 			case "SoftRock2":
-				block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/SoftRock"), new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/SoftRock"), new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				level.SetBlockLocation(boxCrate, column, row);
 				level.setLevelMapCodeAtLocation(41, column, row);
 			break;
 			case "SoftRockChain":
-				block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/SoftRock"), new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/SoftRock"), new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				boxCrate.AddChain();
@@ -1391,7 +1391,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(41, column, row);
 			break;
 			case "SoftRockChainLock":
-				block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/SoftRock"), new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/SoftRock"), new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				boxCrate.AddChainLock();
@@ -1399,7 +1399,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(41, column, row);
 			break;
 			case "HardRock1":
-				block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/HardRock"), new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/HardRock"), new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				boxCrate.SetLives(1);
@@ -1407,7 +1407,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(44, column, row);
 			break;
 			case "HardRock2":
-				block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/HardRock"), new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/HardRock"), new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				boxCrate.SetLives(2);
@@ -1415,14 +1415,14 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(45, column, row);
 			break;
 			case "HardRock3":
-				block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/HardRock"), new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/HardRock"), new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				level.SetBlockLocation(boxCrate, column, row);
 				level.setLevelMapCodeAtLocation(46, column, row);
 			break;
 			case "HardRockChain":
-				block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/HardRock"), new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/HardRock"), new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				boxCrate.AddChain();
@@ -1430,7 +1430,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(46, column, row);
 			break;
 			case "HardRockChainLock":
-				block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/HardRock"), new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/HardRock"), new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				boxCrate.AddChainLock();
@@ -1753,7 +1753,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(1, column, row);
 				break;
 			case "AngryWall":
-				block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/AngryWall"), new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/AngryWall"), new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				level.SetBlockLocation(boxCrate, column, row);
@@ -1761,7 +1761,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(75, column, row);
 			break;
 			case "AngryRock":
-				block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/AngryRock"), new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/AngryRock"), new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				level.SetBlockLocation(boxCrate, column, row);
@@ -1769,7 +1769,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(76, column, row);
 			break;
 			case "AngryRockChain":
-				block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/AngryRock"), new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/AngryRock"), new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				boxCrate.AddChain();
@@ -1778,7 +1778,7 @@ public class GameManager : MonoBehaviour {
 				level.setLevelMapCodeAtLocation(76, column, row);
 			break;
 			case "AngryRockChainLock":
-				block = (GameObject)Instantiate(ResourceManager.current.LoadGameObject("Blocks/AngryRock"), new Vector3(column, row, 1), Quaternion.identity);
+				block = Instantiate(ResourceManager.current.LoadGameObject("Blocks/AngryRock"), new Vector3(column, row, 1), Quaternion.identity);
 				boxCrate = block.GetComponent<Crate>();
 				boxCrate.SetLocation(column, row);
 				boxCrate.AddChainLock();
