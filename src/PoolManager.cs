@@ -72,7 +72,7 @@ public class PoolManager : MonoBehaviour
 		// for GetPooledJewel to find them.
 		for(int i=0;i<40;i++){
 			for(int j=0;j<JewelPrefabs.Length;j++){
-				GameObject jewelObject = (GameObject)Object.Instantiate (JewelPrefabs[j]);
+				GameObject jewelObject = Object.Instantiate (JewelPrefabs[j]);
 				Jewel jewel = jewelObject.GetComponent<Jewel>();
 				jewel.color = JewelPrefabs[j].tag;
 				jewelObject.SetActive(false);
@@ -82,32 +82,32 @@ public class PoolManager : MonoBehaviour
 		}
 
 		for(int i=0;i<20;i++){
-			GameObject bonus = (GameObject) Object.Instantiate(TimeBonusPrefab);
+			GameObject bonus = Object.Instantiate(TimeBonusPrefab);
 			bonus.SetActive(false);
 			timeBonuses.Add(bonus);
 		}		
 
 		for(int i=0;i<40;i++){
 			for(int j=0;j<ShatterEffectPrefabs.Length;j++){
-				GameObject shatter = (GameObject) Object.Instantiate(ShatterEffectPrefabs[j]);
+				GameObject shatter = Object.Instantiate(ShatterEffectPrefabs[j]);
                 shatter.SetActive(false);
                 shatterEffects.Add(shatter);
 			}
 		}
 		
 		for(int i=0;i<40;i++){
-			GameObject effect = (GameObject)Object.Instantiate (SilverEffect);
+			GameObject effect = Object.Instantiate (SilverEffect);
 			effect.SetActive(false);
 			silverEffects.Add(effect);
 		}		
 		
 		for(int i=0;i<12;i++){
-			GameObject effect = (GameObject)Object.Instantiate (GoldGlowPrefab);
+			GameObject effect = Object.Instantiate (GoldGlowPrefab);
 			effect.SetActive(false);
 			goldGlowEffects.Add(effect);
 		}
 		for(int i=0;i<12;i++){
-			GameObject effect = (GameObject)Object.Instantiate (GoldExplosionPrefab);
+			GameObject effect = Object.Instantiate (GoldExplosionPrefab);
 			effect.SetActive(false);
 			goldExplosionEffects.Add(effect);
 		}
@@ -117,7 +117,7 @@ public class PoolManager : MonoBehaviour
 				// GetPooledSilverExplosion will instantiate on demand.
 				if(SilverExplosionsPrefabs[j] != null)
 				{
-					GameObject effect = (GameObject)Object.Instantiate (SilverExplosionsPrefabs[j]);
+					GameObject effect = Object.Instantiate (SilverExplosionsPrefabs[j]);
 					effect.SetActive(false);
 					silverExplosions[j,i] = effect;
 				}
@@ -125,13 +125,13 @@ public class PoolManager : MonoBehaviour
 		}
 
 		for(int i=0;i<4;i++){
-			GameObject g = (GameObject) Object.Instantiate(TouchEffectPrefab);
+			GameObject g = Object.Instantiate(TouchEffectPrefab);
 			g.SetActive(false);
 			touchEffects.Add(g);
 		}
 		
 		for(int i=0;i<100;i++){
-			GameObject g = Object.Instantiate(JewelScorePrefab) as GameObject;
+			GameObject g = Object.Instantiate(JewelScorePrefab);
 			JewelScore score = g.GetComponent<JewelScore>();
 			// Activity is tracked on JewelScore.MyGameObject, so GetPooledScore tests that object,
 			// not the root.
@@ -139,19 +139,19 @@ public class PoolManager : MonoBehaviour
 			jewelScores.Add(score);
 		}
 		for(int i=0;i<100;i++){
-			GameObject g = (GameObject)Object.Instantiate (StarSpawnEffectPrefab);
+			GameObject g = Object.Instantiate (StarSpawnEffectPrefab);
 			g.SetActive(false);
 			starSpawnEffects.Add(g);
 		}
 		
 		for(int i=0;i<10;i++){
-			GameObject effect = (GameObject) Object.Instantiate(DustPrefab);
+			GameObject effect = Object.Instantiate(DustPrefab);
 			effect.SetActive(false);
 			dustEffects.Add(effect);
 		}
 
 		for(int i = 0; i < 4; i++){
-            GameObject effect = (GameObject)Object.Instantiate(ThunderboltPrefab);
+            GameObject effect = Object.Instantiate(ThunderboltPrefab);
             effect.SetActive(false);
             thunderbolts.Add(effect);
 		}
@@ -389,7 +389,7 @@ public class PoolManager : MonoBehaviour
 		}
 		
 		// Unlike startup jewels, this one stays active and its color is not set from the tag.
-		GameObject jewelObject = (GameObject)Object.Instantiate (JewelPrefabs[colorIndex]);
+		GameObject jewelObject = Object.Instantiate (JewelPrefabs[colorIndex]);
 		Jewel jewel = jewelObject.GetComponent<Jewel>();
 		jewels[jewelIndex] = jewel;
 		jewelIndex ++;
@@ -413,7 +413,7 @@ public class PoolManager : MonoBehaviour
 				return timeBonuses[i];
 			}
 		}
-		GameObject bonus = (GameObject)Object.Instantiate (TimeBonusPrefab);
+		GameObject bonus = Object.Instantiate (TimeBonusPrefab);
 		bonus.SetActive(false);
 		timeBonuses.Add(bonus);
 		return bonus;
@@ -437,7 +437,7 @@ public class PoolManager : MonoBehaviour
 			}
 		}
 		// if no effect, create one;
-		GameObject g = (GameObject)Object.Instantiate (SilverEffect);
+		GameObject g = Object.Instantiate (SilverEffect);
 		silverEffects.Add(g);
 		return g;
 	}
@@ -451,7 +451,7 @@ public class PoolManager : MonoBehaviour
 			}
 		}
 		// if no effect, create one;
-		GameObject g = (GameObject)Object.Instantiate (GoldGlowPrefab);
+		GameObject g = Object.Instantiate (GoldGlowPrefab);
 		goldGlowEffects.Add(g);
 		return g;
 	}
@@ -463,7 +463,7 @@ public class PoolManager : MonoBehaviour
 			}
 		}
 		// if no effect, create one;
-		GameObject g = (GameObject)Object.Instantiate (GoldExplosionPrefab);
+		GameObject g = Object.Instantiate (GoldExplosionPrefab);
 		goldExplosionEffects.Add(g);
 		return g;
 	}
@@ -491,7 +491,7 @@ public class PoolManager : MonoBehaviour
 			}
 		}
 		// if no effect, create one;
-		GameObject effect = (GameObject)Object.Instantiate (SilverExplosionsPrefabs[explosionType]);
+		GameObject effect = Object.Instantiate (SilverExplosionsPrefabs[explosionType]);
 		effect.SetActive(false);
 		silverExplosions[explosionType,emptySlot] = effect;
 		return effect;
@@ -531,7 +531,7 @@ public class PoolManager : MonoBehaviour
 				return fruits[i];
 			}
 		}
-		GameObject fruit = (GameObject)Object.Instantiate (FruitPrefab);
+		GameObject fruit = Object.Instantiate (FruitPrefab);
 		Jewel jewel = fruit.GetComponent<Jewel>();
 		
 		fruits.Add(jewel);
@@ -555,7 +555,7 @@ public class PoolManager : MonoBehaviour
 				return bombs[i];
 			}
 		}
-		GameObject bomb = (GameObject)Object.Instantiate (BombPrefab);
+		GameObject bomb = Object.Instantiate (BombPrefab);
 		bomb.SetActive(false);
 		Jewel jewel = bomb.GetComponent<Jewel>();
 		bombs.Add(jewel);
@@ -583,7 +583,7 @@ public class PoolManager : MonoBehaviour
                 return tb;
             }
         }
-        GameObject thunderbolt = (GameObject)Object.Instantiate(ThunderboltPrefab);
+        GameObject thunderbolt = Object.Instantiate(ThunderboltPrefab);
         thunderbolt.SetActive(false);
         thunderbolts.Add(thunderbolt);
         return thunderbolt;
