@@ -492,7 +492,7 @@ public class DailySpin : MonoBehaviour {
 			// and restored once the shop is destroyed.
 			transform.position = new Vector2(1000000, 1);
 			GameObject ShopPrefab = (GameObject)Resources.Load("Shop");
-			GameObject shopInstanceObject = (GameObject)Instantiate(ShopPrefab);
+			GameObject shopInstanceObject = Instantiate(ShopPrefab);
 			shopInstanceObject.GetComponent<DroppingWindow>().HideYPositionMargin = 20.0f;
 			shopInstanceObject.GetComponent<DroppingWindow>().CalculateHideMargin();
 			shopInstanceObject.GetComponent<DroppingWindow>().gravity = new Vector3(0.0f, -Camera.main.orthographicSize * 3.0f, 0.0f);
